@@ -1,0 +1,34 @@
+using System;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+using static Teltano.AGE.Logger;
+using Microsoft.Win32;
+using Teltano.AGCO.FieldDataPlatform.Interface;
+using Newtonsoft.Json;
+using System.Globalization;
+using Teltano.AGE;
+using Trimble.Ag.FarmModel.TMX;
+using Teltano.Utils;
+
+namespace AGInterfaces
+{
+    static class Program
+    {
+        public static System.Globalization.DateTimeFormatInfo _dateFormatInfo = System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat;
+        internal static string arch = RuntimeInformation.ProcessArchitecture.ToString();
+
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            // Translations load from the executable's folder as it stands. BasePathCheck has not
+            // run yet, so its fallback to the default base path does not apply here.
+            Utils.LoadTranslations(Utils.basePath);
+
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+        }
+    }
+}
