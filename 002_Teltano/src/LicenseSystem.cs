@@ -1,5 +1,4 @@
 using AgroCADBaselib;
-using AgroCADBaselib.Communication;
 using AgroCADBaselib.Configuration;
 using Newtonsoft.Json;
 using System;
