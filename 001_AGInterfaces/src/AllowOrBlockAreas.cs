@@ -7,7 +7,7 @@ using Teltano.FieldData;
 using Teltano.GeoAPI;
 using NetTopologySuite.Features;
 using Point = Teltano.FieldData.Point;
-using Teltano.AGCO;
+using Feature = NetTopologySuite.Features.Feature;
 
 namespace AGInterfaces
 {

@@ -40,7 +40,10 @@ namespace AGInterfaces
             TRIMBLE,
             TRIMBLE_AG,
             VALTRA,
-            VERION
+            VERION,
+            INTERCROP,
+            AMS,
+            GSTARAUTOTRAC
         }
     }
 }

@@ -6,17 +6,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using Teltano.GeoAPI;
 using System.Security.Cryptography;
-using Teltano.AGCO.Claas;
-using Teltano.AGCO;
-using Teltano.JACTO;
 using AGK_Translation_Loader;
-using DbfRecord = Teltano.GeoAPI.Record;
-using Teltano.PrecisionPlanting;
-using Teltano.STARA;
 using Teltano.TRIMBLE;
-using Teltano.ISOXML;
-using Teltano.JD;
-using Teltano.CNH;
 using Teltano.IO;
 using AgGateway.ADAPT.ISOv4Plugin;
 using AGInterfaces.Models;
@@ -24,6 +15,7 @@ using Teltano.Utils;
 using Application = System.Windows.Forms.Application;
 using Teltano.GeoJson;
 using Teltano.Licensing;
+using LicenseProvider = Teltano.Licensing.LicenseProvider;
 
 namespace AGInterfaces
 {

@@ -8,17 +8,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Teltano.GeoAPI;
-using Teltano.GeoAPI.Attributes;
-using Teltano.GeoAPI.Geometries;
-using Teltano.Utils.App;
-using Teltano.Utils.Settings;
-using Teltano.Utils.Strings;
 using Trimble.Ag.FarmModel.Extensions;
-using static AGK_Translation_Loader.Util.Common;
-using SourceFormat = Teltano.GeoAPI.Enums.SourceFormat;
-using SourceGeometry = Teltano.GeoAPI.Enums.SourceGeometry;
-using SourceQuality = Teltano.GeoAPI.Enums.SourceQuality;
-using SourceUR = Teltano.GeoAPI.Enums.SourceUR;
 
 namespace AGInterfaces
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using AGK_Translation_Loader;
 using AGInterfaces.Models;
-using AGInterfaces.Models.CNH;
+using static AGInterfaces.Models.CNH;
 using Teltano.GeoAPI;
 
 namespace AGInterfaces
@@ -140,7 +140,7 @@ namespace AGInterfaces
                   lbStatus.Text = $"{_cards._qtPontosImportados - _cards._qtPtsInvalidos,0:N0} de {_cards._qtPontosTotal,0:N0} " + I18n.TXT("@Adapt_SUCESSO") + "!!";
                   statusStrip.Update();
                   if (ckbGenerateSHP.Checked || _convert2shp)
-                    Convert2Shapefile(fs, className: t3.Text, CLIENTE_NOME: id.CLIENTE_NOME, FAZENDA_NOME: id.FAZENDA_NOME, TALHAO_NOME: id.TALHAO_NOME);
+                    Convert2Shapefile(fs, t3.Text, id.CLIENTE_NOME, id.FAZENDA_NOME, id.TALHAO_NOME);
                 }
                 else
                 {

@@ -6,14 +6,12 @@ using System.Windows.Forms;
 using System.IO;
 using Teltano.GeoAPI;
 using AGInterfaces.Models;
-using Teltano.GeoAPI.Geometries;
 using System.Drawing.Drawing2D;
 using AgGateway.ADAPT.ISOv4Plugin;
 using AgGateway.ADAPT.ApplicationDataModel.Logistics;
 using AgGateway.ADAPT.ApplicationDataModel.Common;
 using AgGateway.ADAPT.ApplicationDataModel.LoggedData;
 using AgGateway.ADAPT.ApplicationDataModel.ADM;
-using LOB = AgGateway.ADAPT.ApplicationDataModel.LogisticsAndBilling;
 using AgGateway.ADAPT.ApplicationDataModel.Representations;
 using CNHVoyager2;
 using AgGateway.ADAPT.Representation.RepresentationSystem.ExtensionMethods;
@@ -22,10 +20,8 @@ using AgGateway.ADAPT.PluginManager;
 using AgGateway.ADAPT.ApplicationDataModel.Equipment;
 using AGK_Translation_Loader;
 using Teltano.Licensing;
+using LicenseProvider = Teltano.Licensing.LicenseProvider;
 using ADM = AgGateway.ADAPT.ApplicationDataModel;
-using Teltano.GeoAPI.IO;
-using Teltano.GeoJson.Features;
-using Teltano.GeoJson.Geometries;
 using Newtonsoft.Json.Linq;
 
 namespace AGInterfaces {

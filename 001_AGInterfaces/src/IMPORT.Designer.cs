@@ -9,7 +9,6 @@ using AGInterfaces.Models;
 using Teltano.Utils;
 using Teltano.IO;
 using AGK_Translation_Loader;
-using static AGInterfaces.LOADERS;
 using Teltano.GeoAPI;
 
 namespace AGInterfaces

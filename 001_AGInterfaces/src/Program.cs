@@ -1,12 +1,9 @@
 using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using static Teltano.AGE.Logger;
 using Microsoft.Win32;
-using Teltano.AGCO.FieldDataPlatform.Interface;
 using Newtonsoft.Json;
 using System.Globalization;
-using Teltano.AGE;
 using Trimble.Ag.FarmModel.TMX;
 using Teltano.Utils;
 

@@ -1,10 +1,7 @@
-using Teltano.CNH.CASEEL.Interface;
 using Microsoft.Win32;
 using System;
-using static Teltano.AGE.Logger;
 using System.IO;
 using System.Text;
-using Teltano.AGCO.FieldDataPlatform.Interface;
 using System.Windows.Forms;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.Window;
 using Newtonsoft.Json.Linq;

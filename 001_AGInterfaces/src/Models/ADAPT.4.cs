@@ -7,17 +7,16 @@ using AgGateway.ADAPT.ApplicationDataModel.ReferenceLayers;
 using AgGateway.ADAPT.ApplicationDataModel.Representations;
 using AgGateway.ADAPT.ApplicationDataModel.Shapes;
 using AgGateway.ADAPT.PluginManager;
-using AgGateway.ADAPT.Representation.QuantityCalculation;
 using AGE;
-using AGE.Export;
 using AGK_Translation_Loader;
-using Domain.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using Teltano.FieldData;
 using Teltano.GeoAPI;
-using Teltano.STARA;
+using Point = AgGateway.ADAPT.ApplicationDataModel.Shapes.Point;
+using Polygon = AgGateway.ADAPT.ApplicationDataModel.Shapes.Polygon;
+using MultiPolygon = AgGateway.ADAPT.ApplicationDataModel.Shapes.MultiPolygon;
 
 namespace AGInterfaces.Models
 {

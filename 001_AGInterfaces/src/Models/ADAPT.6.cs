@@ -5,8 +5,6 @@ using AgGateway.ADAPT.ApplicationDataModel.Products;
 using AgGateway.ADAPT.ApplicationDataModel.Representations;
 using AgGateway.ADAPT.ApplicationDataModel.Shapes;
 using AgGateway.ADAPT.Representation.UnitSystem.ExtensionMethods;
-using AGInterfaces.Formats.ISOXML;
-using AGInterfaces.Formats.Views;
 using System;
 using System.Linq;
 using System.Collections.Generic;

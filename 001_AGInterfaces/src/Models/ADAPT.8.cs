@@ -40,7 +40,8 @@ namespace AGInterfaces.Models
             /// Pinned to 9, which equals the next implicit value, so it stays distinct from the
             /// eight real formats.
             /// </summary>
-            Invalid = 9
+            Invalid = 9,
+            Any = 10
         }
     }
 }

@@ -1,4 +1,3 @@
-using AG_Nitrogen_Main.Controllers.Geometry;
 using AGK_Translation_Loader;
 using AgGateway.ADAPT.ApplicationDataModel.ADM;
 using AgGateway.ADAPT.ApplicationDataModel.Logistics;
@@ -45,7 +44,6 @@ namespace AGInterfaces.Models
         internal int _qtPontosTotal;
         internal int _qtPtsInvalidos;
         internal double _impWidth;
-        internal static string _pathAdaptPlugins;
 
         public ADAPT(string folder, int EPSG_PROJ)
         {
@@ -260,7 +258,7 @@ namespace AGInterfaces.Models
         }
 
 
-        internal void ImportStream(int posPerfil)
+        internal void ImportStream(int posPerfil = 0)
         {
             List<ApplicationDataModel> lDataModels = new List<ApplicationDataModel>();
 

@@ -43,7 +43,7 @@ namespace AGInterfaces.Models
         /// Returns null when no farm in the catalog has this reference id. If several match,
         /// List.Find returns the first.
         /// </summary>
-        internal static Farm GetFarm(int id, Catalog _catalog)
+        internal static Farm GetFarm(this int id, Catalog _catalog)
         {
             return _catalog.Farms.Find(
                 delegate (Farm x)
@@ -57,7 +57,7 @@ namespace AGInterfaces.Models
         /// Returns null when no grower has this reference id. On duplicates, only the first match
         /// is returned.
         /// </summary>
-        internal static Grower GetGrower(int id, Catalog _catalog)
+        internal static Grower GetGrower(this int id, Catalog _catalog)
         {
             return _catalog.Growers.Find(
                 delegate (Grower x)

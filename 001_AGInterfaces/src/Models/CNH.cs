@@ -6,11 +6,8 @@ using System.Linq;
 using System.Windows.Forms;
 using Teltano.FieldData;
 using Teltano.GeoAPI;
-using Teltano.ISOXML;
-using Teltano.ISOXML.Enums;
 using Teltano.Licensing;
 using Teltano.Utils;
-using static AGInterfaces.Interface1;
 
 namespace AGInterfaces.Models
 {

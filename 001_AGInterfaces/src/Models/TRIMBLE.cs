@@ -21,6 +21,8 @@ using System.Reflection;
 using System.Xml.Serialization;
 using Trimble.Ag.FarmModel.Extensions;
 using Trimble.Ag.FarmModel;
+using ABLine = Trimble.Ag.FarmModel.Guidance.ABLine;
+using Headland = Trimble.Ag.FarmModel.Headland;
 using System;
 
 namespace AGInterfaces.Models

@@ -16,8 +16,6 @@ using MultiPolygon = Teltano.GeoAPI.MultiPolygon;
 using Polygon = Teltano.GeoAPI.Polygon;
 using System.Windows;
 using System.Windows.Forms;
-using Teltano.Shapefile.DataAccessLayer;
-using static Teltano.Shapefile.GeometryCollection;
 
 namespace AGInterfaces.Models
 {

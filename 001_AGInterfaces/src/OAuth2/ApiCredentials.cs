@@ -11,6 +11,7 @@ using Teltano.TRIMBLE.AgAPI;
 using RestSharp;
 using NetTopologySuite.Geometries;
 using System.Globalization;
+using AGInterfaces.Models;
 
 namespace AGInterfaces.OAuth2
 {
