@@ -349,6 +349,8 @@ namespace AGInterfaces
                                 }));
 
                                 LFS.Add(FS);
+                                if (ckbGenerateSHP.Checked || _convert2shp)
+                                    Convert2Shapefile(FS, nodeItem.Text, null, null, null);
                             }
                             else
                             {

@@ -501,7 +501,7 @@ namespace AGInterfaces
 			FolderPicker f = new FolderPicker();
 			f.Title = lbStatus.Text;
 			f.InputPath = Utils.CheckLastUsedFolder(_lastFolder);
-			if (!f.ShowDialog(IntPtr.Zero, false).HasValue)
+			if (f.ShowDialog(IntPtr.Zero, false) != true)
 			{
 				btnFolder.Enabled = true;lbStatus.Text = lastText;
 				return;
@@ -595,7 +595,7 @@ namespace AGInterfaces
 			_CS_ALLOWED = false;
 			_CS_CHECKED = false;
 			_anyEmpty = false;
-			EPSG_ORI = Convert.ToInt32(cbCoords.SelectedItem.ToString().Split(';')[0]);
+			EPSG_ORI = Convert.ToInt32(cbCoords.SelectedItem?.ToString().Split(';')[0] ?? "4326");
 			List<Teltano.GeoAPI.Featureset> lFeaturesets = new List<Teltano.GeoAPI.Featureset>();
 			Cursor = Cursors.WaitCursor;
 			switch (_selectedBrand)

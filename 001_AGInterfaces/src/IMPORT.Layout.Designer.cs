@@ -94,14 +94,14 @@ namespace AGInterfaces
             this.btnFolder.Text = "...";
             this.btnFolder.Click += new System.EventHandler(this.btnFolder_Click);
             this.txtFolder.Location = new Point(286, 9);
-            this.txtFolder.Size = new Size(420, 22);
+            this.txtFolder.Size = new Size(246, 22);
             this.txtFolder.ReadOnly = true;
             this.txtFolder.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            this.cbCoords.Location = new Point(712, 9);
-            this.cbCoords.Size = new Size(200, 22);
+            this.cbCoords.Location = new Point(538, 9);
+            this.cbCoords.Size = new Size(150, 22);
             this.cbCoords.DropDownStyle = ComboBoxStyle.DropDownList;
             this.cbCoords.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            this.btnExpand.Location = new Point(918, 8);
+            this.btnExpand.Location = new Point(694, 8);
             this.btnExpand.Size = new Size(40, 24);
             this.btnExpand.Text = ">>";
             this.btnExpand.Anchor = AnchorStyles.Top | AnchorStyles.Right;
@@ -110,7 +110,7 @@ namespace AGInterfaces
             // tree
             // 
             this.tree.Location = new Point(240, 40);
-            this.tree.Size = new Size(718, 560);
+            this.tree.Size = new Size(494, 578);
             this.tree.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.tree.CheckBoxes = true;
             this.tree.BeforeExpand += new TreeViewCancelEventHandler(this.tree_BeforeExpand);
@@ -119,29 +119,29 @@ namespace AGInterfaces
             // 
             // bottom row
             // 
-            this.lbSelect.Location = new Point(240, 612);
+            this.lbSelect.Location = new Point(240, 630);
             this.lbSelect.AutoSize = true;
             this.lbSelect.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            this.cbSelect.Location = new Point(330, 608);
-            this.cbSelect.Size = new Size(180, 22);
+            this.cbSelect.Location = new Point(300, 626);
+            this.cbSelect.Size = new Size(120, 22);
             this.cbSelect.DropDownStyle = ComboBoxStyle.DropDownList;
             this.cbSelect.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             this.cbSelect.SelectedIndexChanged += new System.EventHandler(this.cbSelect_SelectedIndexChanged);
-            this.btnExpandFields.Location = new Point(516, 607);
-            this.btnExpandFields.Size = new Size(40, 24);
+            this.btnExpandFields.Location = new Point(426, 625);
+            this.btnExpandFields.Size = new Size(30, 24);
             this.btnExpandFields.Text = "+";
             this.btnExpandFields.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             this.btnExpandFields.Click += new System.EventHandler(this.btnExpandFields_Click);
-            this.btnConvert.Location = new Point(622, 607);
-            this.btnConvert.Size = new Size(110, 24);
+            this.btnConvert.Location = new Point(462, 625);
+            this.btnConvert.Size = new Size(90, 24);
             this.btnConvert.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.btnConvert.Click += new System.EventHandler(this.btnConvert_Click);
-            this.btnOK.Location = new Point(738, 607);
-            this.btnOK.Size = new Size(110, 24);
+            this.btnOK.Location = new Point(558, 625);
+            this.btnOK.Size = new Size(86, 24);
             this.btnOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
-            this.btnCancel.Location = new Point(854, 607);
-            this.btnCancel.Size = new Size(104, 24);
+            this.btnCancel.Location = new Point(650, 625);
+            this.btnCancel.Size = new Size(84, 24);
             this.btnCancel.DialogResult = DialogResult.Cancel;
             this.btnCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
@@ -220,6 +220,8 @@ namespace AGInterfaces
             // splitContainer1: Panel1 brands, folder and contents; Panel2 the options
             // 
             this.splitContainer1.Dock = DockStyle.Fill;
+            this.splitContainer1.Size = new Size(1232, 660);
+            this.splitContainer1.SplitterDistance = 746;
             this.splitContainer1.Panel1.Controls.AddRange(new Control[] { this.tree, this.btnFolder, this.txtFolder, this.cbCoords, this.btnExpand, this.lbSelect, this.cbSelect, this.btnExpandFields, this.btnConvert, this.btnOK, this.btnCancel, this.treeBrands });
             this.splitContainer1.Panel2.Controls.AddRange(new Control[] { this.gbOrgs, this.gbJD, this.gbPercent, this.gbGeneric });
             // 

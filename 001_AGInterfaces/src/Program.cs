@@ -26,6 +26,7 @@ namespace AGInterfaces
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new IMPORT(null, 4326));
         }
     }
 }

@@ -81,7 +81,11 @@ namespace Teltano.GeoAPI
 
         public static Featureset Reproject(Featureset fs, int epsgIn, int epsgOut)
         {
-            return fs.Reproject(epsgIn, epsgOut);
+            var res = fs.Reproject(epsgIn, epsgOut);
+            res.EPSG = epsgOut;
+            res.GeometryType = fs.GeometryType;
+            res.CoordinateType = fs.CoordinateType;
+            return res;
         }
     }
 }

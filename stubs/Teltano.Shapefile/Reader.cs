@@ -32,8 +32,21 @@ namespace Teltano.Shapefile
             return Read(file, true, false, epsgIn, epsgOut, true);
         }
 
-        // X (longitude) and Y (latitude) of the first vertex; empty when the file has none.
+        // X (longitude) and Y (latitude) of the first vertex; empty when the file has none or is
+        // not a shapefile.
         public static List<double> ReadSHPFirstCoordinate(string file)
+        {
+            try
+            {
+                return FirstCoordinate(file);
+            }
+            catch (Exception)
+            {
+                return new List<double>();
+            }
+        }
+
+        private static List<double> FirstCoordinate(string file)
         {
             using (var r = NetTopologySuite.IO.Esri.Shapefile.OpenRead(file, new ShapefileReaderOptions { GeometryBuilderMode = GeometryBuilderMode.IgnoreInvalidShapes }))
             {
@@ -46,10 +59,23 @@ namespace Teltano.Shapefile
             return new List<double>();
         }
 
+        // A file that is not a shapefile gives null.
+        private static Featureset Read(string file, bool atts, bool cvtInnerRingsRate, int epsgIn, int epsgOut, bool fix)
+        {
+            try
+            {
+                return ReadFile(file, atts, cvtInnerRingsRate, epsgIn, epsgOut, fix);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         // fix: invalid shapes are rebuilt (ring order, then GeometryFixer); otherwise they are
         // read as they are. cvtInnerRingsRate: each hole also becomes a polygon of its own,
         // with the parent's attributes and its RATE attributes set to 0.
-        private static Featureset Read(string file, bool atts, bool cvtInnerRingsRate, int epsgIn, int epsgOut, bool fix)
+        private static Featureset ReadFile(string file, bool atts, bool cvtInnerRingsRate, int epsgIn, int epsgOut, bool fix)
         {
             var shapeType = NetTopologySuite.IO.Esri.Shapefile.GetShapeType(file).ToString();
             var options = new ShapefileReaderOptions { GeometryBuilderMode = fix ? GeometryBuilderMode.FixInvalidShapes : GeometryBuilderMode.IgnoreInvalidShapes };
@@ -91,10 +117,5 @@ namespace Teltano.Shapefile
             fs.CoordinateType = shapeType.Contains("Z") ? Featureset.Coordinate_Type.XYZ : shapeType.EndsWith("M") ? Featureset.Coordinate_Type.XYM : Featureset.Coordinate_Type.Proj;
             return fs;
         }
-    }
-
-    // Only named by a `using static` in the callers; holds nothing.
-    public static class GeometryCollection
-    {
     }
 }

@@ -55,7 +55,7 @@ namespace AGInterfaces.Models
         public static (bool flag, Featureset f, int EPSG_OUT) ImportVerion(string file, int EPSG_OUT)
         {
             bool flag = false;
-            Featureset feats = new Featureset(GeometryType.Points);
+            Featureset feats = new Featureset(GeometryType.Point);
             feats.EPSG = EPSG_OUT;
             try
             {
@@ -149,7 +149,7 @@ namespace AGInterfaces.Models
                 AttributeExtensions.AddMissingFields(feats.Features);
                 // Input coordinates are treated as WGS84 geographic and reprojected to the chosen
                 // output system.
-                Teltano.GeoAPI.CS_Convertion.Reproject(feats, 4326, EPSG_OUT);
+                feats = Teltano.GeoAPI.CS_Convertion.Reproject(feats, 4326, EPSG_OUT);
                 flag = true;
             }
             catch (Exception)
