@@ -1,7 +1,7 @@
 // Stand-in for AGK_Translation_Loader.I18n, the translation table of the programs.
 // Load reads the language code from the first line of langFile ("pt" when missing) and the texts
 // of that language from <langDir>/<language>.txt, one "@KEY=text" a line; TXT gives the text of a
-// key, or the key itself when it has none.
+// key, or the key itself when it has none. LoadTranslations loads from a given folder.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -48,9 +48,19 @@ namespace AGK_Translation_Loader
             }
         }
 
+        // Loads the texts from the folder dir (<dir>/<language>.txt).
+        public static void LoadTranslations(string dir)
+        {
+            langDir = dir;
+            Load();
+        }
+
         public static string TXT(string key)
         {
             return key != null && _texts.TryGetValue(key, out string text) ? text : key;
         }
     }
+
+    // Named by the callers only (no member is used).
+    public class Configuration { }
 }

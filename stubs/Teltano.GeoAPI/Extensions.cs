@@ -41,6 +41,12 @@ namespace Teltano.GeoAPI
             return (pts ?? new List<TPoint>()).Where(p => p != null).Select(Nts.Coord).ToList();
         }
 
+        // Each [x, y, (z)] list as a coordinate.
+        public static List<Coordinate> ToCoordinateList_NTS(this List<List<double>> pts)
+        {
+            return (pts ?? new List<List<double>>()).Where(p => p?.Count >= 2).Select(p => p.Count > 2 ? new CoordinateZ(p[0], p[1], p[2]) : new Coordinate(p[0], p[1])).ToList();
+        }
+
         public static Feature To_Teltano_Feature(this NetTopologySuite.Features.Feature f)
         {
             var feat = Nts.FromGeometry(f.Geometry);

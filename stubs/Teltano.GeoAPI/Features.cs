@@ -1,5 +1,6 @@
 // Stand-in for the Teltano.GeoAPI feature model: attributes, features (point, line, polygon,
-// multipolygon, each holding Teltano.FieldData points) and the geometry type enum.
+// multipolygon, each holding Teltano.FieldData points; polygon holes as rings) and the geometry
+// type enum.
 using System.Collections.Generic;
 using System.Linq;
 using Teltano.FieldData;
@@ -20,12 +21,13 @@ namespace Teltano.GeoAPI
         POINT = Point,
         LINE = Line,
         POLYGON = Polygon,
-        MULTIPOLYGON = MultiPolygon
+        MULTIPOLYGON = MultiPolygon,
+        ARC = Line
     }
 
     public class Attribute
     {
-        internal string Name { get; }
+        public string Name { get; }
         public object Value { get; }
 
         public Attribute(string name, object value) { Name = name; Value = value; }
@@ -55,6 +57,11 @@ namespace Teltano.GeoAPI
     {
         public List<Teltano.FieldData.Point> OuterRing { get; set; } = new List<Teltano.FieldData.Point>();
         public List<Ring> InnerRings { get; set; } = new List<Ring>();
+    }
+
+    public class Ring
+    {
+        public List<Teltano.FieldData.Point> Points { get; set; } = new List<Teltano.FieldData.Point>();
     }
 
     public class MultiPolygon : Feature

@@ -7,11 +7,6 @@ using Teltano.GeoAPI;
 
 namespace Teltano.FieldData
 {
-    public class Ring
-    {
-        public List<Point> Points { get; set; } = new List<Point>();
-    }
-
     public class Boundary
     {
         public enum BoundaryType { External = 0, OuterBoundary = External, Internal = 1 }

@@ -16,7 +16,7 @@ namespace Teltano.GeoAPI
         internal static Feature Map(this Feature f, Func<TPoint, TPoint> m)
         {
             List<TPoint> Pts(List<TPoint> l) => l?.Select(m).ToList();
-            Polygon Pg(Polygon p) => new Polygon { OuterRing = Pts(p.OuterRing), InnerRings = p.InnerRings?.Select(r => new Teltano.FieldData.Ring { Points = Pts(r.Points) }).ToList() };
+            Polygon Pg(Polygon p) => new Polygon { OuterRing = Pts(p.OuterRing), InnerRings = p.InnerRings?.Select(r => new GeoAPI.Ring { Points = Pts(r.Points) }).ToList() };
             var atts = f.Attributes?.ToList();
             switch (f)
             {
@@ -48,7 +48,7 @@ namespace Teltano.GeoAPI
 
         internal static NetTopologySuite.Geometries.Polygon Poly(Polygon p)
         {
-            return Factory.CreatePolygon(Ring(p.OuterRing), (p.InnerRings ?? new List<Teltano.FieldData.Ring>()).Select(r => Ring(r.Points)).ToArray());
+            return Factory.CreatePolygon(Ring(p.OuterRing), (p.InnerRings ?? new List<GeoAPI.Ring>()).Select(r => Ring(r.Points)).ToArray());
         }
 
         internal static Geometry ToGeometry(this Feature f)
@@ -71,7 +71,7 @@ namespace Teltano.GeoAPI
             return new Polygon
             {
                 OuterRing = g.ExteriorRing.Coordinates.Select(Pt).ToList(),
-                InnerRings = g.InteriorRings.Select(r => new Teltano.FieldData.Ring { Points = r.Coordinates.Select(Pt).ToList() }).ToList()
+                InnerRings = g.InteriorRings.Select(r => new GeoAPI.Ring { Points = r.Coordinates.Select(Pt).ToList() }).ToList()
             };
         }
 
