@@ -187,7 +187,7 @@ namespace AGInterfaces
                     {
                         if (MessageBox.Show(error.Message + "\n\n" + I18n.TXT("@TAP_status_EnablePartner"), Text, MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.Yes)
                         {
-                            TeltanoIO.OpenURL(ApiURLs._enablePartner);
+                            TeltanoIO.OpenURL(ApiURLs._basePlatformUrl + ApiURLs._enablePartner);
                         }
                         else
                             MessageBox.Show(error.Message + "\n\n" + I18n.TXT("@TAP_SEM_PERMISSAO"), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -263,13 +263,13 @@ namespace AGInterfaces
 
             // Guidance lines are ordered by type, then newest first, then by name. The ".zip"
             // suffix is taken out of the display name only.
-            foreach (GuidanceLine l in field.GuidanceLines.OrderBy(x => x.GuidanceType).ThenByDescending(x => x.CreatedAt).ThenBy(x => x.Name))
+            foreach (GuidanceLine l in (field.GuidanceLines ?? new List<GuidanceLine>()).OrderBy(x => x.GuidanceType).ThenByDescending(x => x.CreatedAt).ThenBy(x => x.Name))
             {
                 string name = "(" + Models.TRIMBLE.NomeAmigavel(l.GuidanceType) + ") " + l.Name.Replace(".zip", "") + " (" + l.CreatedAt.ToLocalTime().ToString(_dateFormatInfo) + ")";
                 nodeTal.Nodes.Add(name.ToLowerInvariant(), name).Tag = l;
             }
 
-            foreach (FieldOperation l in field.Tasks.OrderByDescending(x => x.CreatedAt).ThenBy(x => x.Name))
+            foreach (FieldOperation l in (field.Tasks ?? new List<FieldOperation>()).OrderByDescending(x => x.CreatedAt).ThenBy(x => x.Name))
             {
                 string name = "(" + Models.TRIMBLE.NomeAmigavel(l.OperationType) + ") " + l.Name + " (" + l.CreatedAt.ToLocalTime().ToString(_dateFormatInfo) + ")";
                 nodeTal.Nodes.Add(name.ToLowerInvariant(), name).Tag = l;

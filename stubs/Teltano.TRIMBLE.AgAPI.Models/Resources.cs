@@ -36,12 +36,17 @@ namespace Teltano.TRIMBLE.AgAPI.Models
 
     public class Boundary
     {
+        public string Id { get; set; }
         public string FieldId { get; set; }
         public bool IsRetired { get; set; }
+        public DateTime ModifiedAt { get; set; }
+        public Geometry Geometry { get; set; }
     }
 
     public class GuidanceLine
     {
+        public string Id { get; set; }
+        public Geometry Geometry { get; set; }
         public string FieldId { get; set; }
         public bool IsRetired { get; set; }
         public string Name { get; set; }
@@ -66,10 +71,28 @@ namespace Teltano.TRIMBLE.AgAPI.Models
 
     public class FieldOperation
     {
+        public string Id { get; set; }
         public string CropZoneId { get; set; }
         public string Name { get; set; }
         public string OperationType { get; set; }
         public DateTime ModifiedAt { get; set; }
+    }
+
+    // One logged sample of a field operation: its geometry and its sensor values by key.
+    public class Sample
+    {
+        public Geometry Geometry { get; set; }
+        public Dictionary<string, object> Values { get; set; }
+    }
+
+    public class Organizations
+    {
+        [JsonProperty("items")] public List<Organization> Items { get; set; }
+    }
+
+    public class Samples
+    {
+        [JsonProperty("items")] public List<Sample> Items { get; set; }
     }
 
     public class Clients

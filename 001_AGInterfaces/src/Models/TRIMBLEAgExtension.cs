@@ -16,6 +16,17 @@ namespace AGInterfaces.Models
     /// Converts between the farm-management service's GeoJSON-style geometry model and the internal
     /// point, line and polygon types.
     /// </summary>
+    /// <summary>
+    /// One shape of a cloud import (TAS, TAP): a geometry in EPSG 4326 and what its feature says.
+    /// </summary>
+    internal class CloudShape
+    {
+        internal Geometry Geometry;
+        internal string Name, Kind, Operation;
+        internal DateTime? Date;
+        internal IDictionary<string, object> Values;
+    }
+
     public static class TRIMBLEAgExtension
     {
         /// <summary>
@@ -74,6 +85,78 @@ namespace AGInterfaces.Models
                     return new Teltano.GeoAPI.MultiPolygon { Polygons = multiPolygonGeo };
             }
             return null;
+        }
+
+        /// <summary>
+        /// A cloud shape by its geometry: polygons are obstacles (BIN), points flags (FLG), lines
+        /// adaptive curves (ADA) or, for guidance, AB lines (LAB, two points) and curves (CAB).
+        /// </summary>
+        internal static CloudShape ToShape(this Geometry geometry, string name, DateTime? date, bool guidance = false)
+        {
+            var shape = new CloudShape { Geometry = geometry, Name = name, Date = date, Kind = "BIN", Operation = TRIMBLE.NomeAmigavel("obstacle") };
+            if (geometry?.Type == "Point")
+                (shape.Kind, shape.Operation) = ("FLG", TRIMBLE.NomeAmigavel("flag"));
+            else if (geometry?.Type == "LineString" && !guidance)
+                (shape.Kind, shape.Operation) = ("ADA", TRIMBLE.NomeAmigavel("adaptive"));
+            else if (geometry?.Type == "LineString")
+                (shape.Kind, shape.Operation) = ((LineString)geometry).Coordinates.Count == 2 ? ("LAB", TRIMBLE.NomeAmigavel("abline")) : ("CAB", TRIMBLE.NomeAmigavel("curve"));
+            return shape;
+        }
+
+        /// <summary>
+        /// The polygons of several polygon and multipolygon geometries as one multipolygon.
+        /// </summary>
+        internal static MultiPolygon Merge(this IEnumerable<Geometry> geometries)
+        {
+            var coordinates = new List<List<List<List<Double>>>>();
+            foreach (Geometry g in geometries)
+            {
+                if (g is Polygon p)
+                    coordinates.Add(p.Coordinates);
+                else if (g is MultiPolygon mp)
+                    coordinates.AddRange(mp.Coordinates);
+            }
+            return new MultiPolygon { Type = "MultiPolygon", Coordinates = coordinates };
+        }
+
+        /// <summary>
+        /// One featureset of cloud shapes (EPSG 4326) in epsgOut, typed by its first feature, whose
+        /// first point passes IMPORT.CS_CHECK as every reader's does (fs.EPSG is the system chosen).
+        /// Attributes: CLIENT, FARM, FIELD, AGKID (shapes with a kind), NAME, OPERATION, DATE and
+        /// the shape's values under their friendly names. False when no feature results.
+        /// </summary>
+        internal static (bool, Featureset) ToFeatureset(this List<CloudShape> shapes, int epsgOut, string client, string farm, string field)
+        {
+            Featureset fs = new Featureset(GeometryType.Unknown) { EPSG = epsgOut };
+            foreach (CloudShape shape in shapes)
+            {
+                Feature f = shape.Geometry?.ToTcgGeometry() as Feature;
+                Teltano.FieldData.Point first = (f as Teltano.GeoAPI.Point)?.point ?? (f as Line)?.Points.FirstOrDefault()
+                    ?? (f as Teltano.GeoAPI.Polygon)?.OuterRing.FirstOrDefault() ?? (f as Teltano.GeoAPI.MultiPolygon)?.Polygons.FirstOrDefault()?.OuterRing.FirstOrDefault();
+                if (first == null)
+                    continue;
+                if (fs.Features.Count == 0)
+                {
+                    (bool ok, int epsg) = IMPORT.CS_CHECK(first.Y, first.X, epsgOut);
+                    if (!ok)
+                        return (false, fs);
+                    fs.EPSG = epsg;
+                    fs.GeometryType = (GeometryType)Enum.Parse(typeof(GeometryType), f.GetType().Name);
+                }
+                string group = shape.Kind != "ADA" ? "00" : new List<Teltano.FieldData.Field>().ExtractAdaptiveGroupNumber(client, farm, field, shape.Name).Item2;
+                f.Attributes = TRIMBLE.AddDefaultAtts(client, farm, field, shape.Kind == null ? null : Teltano.Utils.Database.CreateAGKID(client, farm, field, group, shape.Kind, shape.Name));
+                f.Attributes.Add(new Teltano.GeoAPI.Attribute("NAME", shape.Name));
+                f.Attributes.Add(new Teltano.GeoAPI.Attribute("OPERATION", shape.Operation));
+                if (shape.Date.HasValue)
+                    f.Attributes.Add(new Teltano.GeoAPI.Attribute("DATE", shape.Date.Value.ToLocalTime()));
+                foreach (var v in shape.Values ?? new Dictionary<string, object>())
+                    f.Attributes.Add(new Teltano.GeoAPI.Attribute(TRIMBLE.NomeAmigavel(v.Key), v.Value));
+                fs.AddFeature(f);
+            }
+            Featureset result = fs.Reproject(4326, fs.EPSG);
+            result.EPSG = fs.EPSG;
+            result.GeometryType = fs.GeometryType;
+            return (result.Features.Count > 0, result);
         }
 
         /// <summary>

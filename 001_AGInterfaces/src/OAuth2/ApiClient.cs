@@ -45,6 +45,27 @@ namespace AGInterfaces.OAuth2
         }
 
         /// <summary>
+        /// GETs an absolute address with the bearer token and reads the JSON answer as T. A refused
+        /// request throws the server's message with RestSharp's error inside, e.g. "Request failed
+        /// with status code Forbidden".
+        /// </summary>
+        internal async Task<T> Get<T>(string url)
+        {
+            var response = await client.ExecuteGetAsync(new RestRequest(url)).ConfigureAwait(false);
+            if (!response.IsSuccessful)
+            {
+                string message = null;
+                try
+                {
+                    message = (string)Newtonsoft.Json.Linq.JObject.Parse(response.Content)["message"];
+                }
+                catch (Exception) { }
+                throw new Exception(message ?? response.ErrorMessage ?? response.StatusDescription, response.ErrorException);
+            }
+            return serializer.Deserialize<T>(response.Content);
+        }
+
+        /// <summary>
         /// Appends the params unescaped and joined by "&amp;". Example: "/a" with x=1 and y=2 gives
         /// "/a?x=1&amp;y=2"; an empty dictionary gives "/a". Callers must pre-encode values, as
         /// _URL_Redirect is.

@@ -98,6 +98,20 @@ namespace AGInterfaces.OAuth2
         public static string _state = null;
         public static string _audience = null;
 
+        /// <summary>
+        /// Points the sign-in at one cloud's credential store (TAS and TAP keep their own). The
+        /// credentials and clients in memory belong to the store they came from: a change drops them.
+        /// </summary>
+        public static void UseStore(string regPath)
+        {
+            if (_regPath != regPath)
+            {
+                _regPath = regPath;
+                _apiCredentials = new ApiCredentials();
+                apiClient = apiClientAuth = null;
+            }
+        }
+
         public static string CreateGuid()
         {
             return Guid.NewGuid().ToString();
@@ -381,7 +395,7 @@ namespace AGInterfaces.OAuth2
                     {"redirectionUrl", _URL_Redirect},
                 };
             var url = ApiClient.MontaURL(ApiURLs._basePlatformUrl + ApiURLs._organizationsAuth, qParams);
-            Process.Start(url);
+            Teltano.Utils.TeltanoIO.OpenURL(url);
         }
 
         /// <summary>
@@ -408,7 +422,7 @@ namespace AGInterfaces.OAuth2
             // Local tokens are cleared before the browser opens, so they are gone even if the
             // logout page never loads.
             Credencial_Limpar();
-            Process.Start(url);
+            Teltano.Utils.TeltanoIO.OpenURL(url);
         }
     }
 }

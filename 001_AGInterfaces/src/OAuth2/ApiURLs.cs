@@ -1,3 +1,5 @@
+using System;
+
 namespace AGInterfaces.OAuth2
 {
     /// <summary>
@@ -7,13 +9,27 @@ namespace AGInterfaces.OAuth2
     public class ApiURLs
     {
         public static EnvType _apiType = EnvType.PROD;
-        public static string _basePlatformUrl = "https://www.trimbleag.com";
+        /// <summary>
+        /// The cloud bases come from the setting AGROSUITE_CLOUD (an environment variable), the
+        /// address of the local stand-in server (stubs/AgCloudServer); unset, or not on this
+        /// machine, it is http://127.0.0.1:5080. No request leaves this machine.
+        /// </summary>
+        public static string _cloud
+        {
+            get
+            {
+                string url = Environment.GetEnvironmentVariable("AGROSUITE_CLOUD");
+                return Uri.TryCreate(url, UriKind.Absolute, out Uri uri) && uri.IsLoopback ? url.TrimEnd('/') : "http://127.0.0.1:5080";
+            }
+        }
+        public static string _basePlatformUrl => _cloud + "/platform";
         /// <summary>
         /// This is httpClient's BaseAddress. A relative request URI starting with "/" replaces the
         /// path of the base instead of extending it.
         /// </summary>
-        public static string _baseApi = "https://cloud.api.trimble.com/Trimble-Ag-Software/externalApi/3.0";
-        public static string _baseAuth = "https://id.trimble.com/oauth";
+        public static string _baseApi => _cloud + "/tas";
+        public static string _baseAuth => _cloud + "/oauth";
+        public static string _baseTapApi => _cloud + "/tap";
         public static string _authorizeUrl = "/authorize";
         public static string _tokenUrl = "/token";
         public static string _logoutUrl = "/logout";
@@ -39,5 +55,9 @@ namespace AGInterfaces.OAuth2
         public static string _workorders = "/workorders";
         public static string _files = "/files";
         public static string _fileUpload = "/upload";
+
+        public static string _customers = "/customers";//TAP
+        public static string _waylines = "/waylines";//TAP
+        public static string _tasks = "/tasks";//TAP
     }
 }
