@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds the suite and starts one of its programs under Mono, on the display it is given:
-#   ./start.sh import
+#   ./start.sh import     the import program (001)
+#   ./start.sh editor     the CAD editor (003)
 # The programs' fixed Windows paths are plain file names on Linux: they are laid out here, the
 # ones beside the exe in its folder and the C:\Teltano\... ones in the working folder run/.
 set -euo pipefail
@@ -13,5 +14,17 @@ case "${1:-import}" in
     mkdir -p "$bin/CONFIG"
     cp 001_AGInterfaces/CONFIG/COORDINATE_SYSTEMS.txt "$bin/CONFIG\\COORDINATE_SYSTEMS.txt"
     cd run && exec mono "../$bin/AGInterfaces.exe"
+    ;;
+  editor)
+    bin=003_IxlaBex/bin/Debug/net48
+    cd run
+    mkdir -p 'C:\Teltano\AGROCAD'
+    cp "../$bin/AGK_Translation_Loader.dll" 'C:\Teltano\AGENGINE\DLLs\AGK-Translation-Loader.dll'
+    cp ../001_AGInterfaces/CONFIG/COORDINATE_SYSTEMS.txt 'C:\Teltano\AGENGINE\CONFIG\COORDINATE_SYSTEMS.txt'
+    cp ../003_IxlaBex/DWG/area_de_talhao.dwg 'C:\Teltano\AgroCAD\DWG\area_de_talhao.dwg'
+    for f in LOGIN.png LOGOUT.png MENU/maximize-white-32-48.png MENU/window-restore-white-32-48.png; do
+      cp "../003_IxlaBex/IMAGES/$f" "C:\\Teltano\\AgEngine\\IMAGES\\${f//\//\\}"
+    done
+    exec mono "../$bin/IxlaBex.exe"
     ;;
 esac

@@ -14,9 +14,9 @@ namespace Tests
     {
         internal readonly IMPORT Form;
         internal readonly string Dir = Path.Combine(Path.GetTempPath(), "imp" + Guid.NewGuid().ToString("N"));
-        internal readonly List<string> Messages = new List<string>();
+        internal readonly MessageBoxes Boxes = new MessageBoxes();
+        internal List<string> Messages => Boxes.Messages;
         private readonly string _old = Directory.GetCurrentDirectory();
-        private readonly Timer _boxes = new Timer { Interval = 50 };
 
         internal ImportWindow()
         {
@@ -24,22 +24,6 @@ namespace Tests
             Directory.SetCurrentDirectory(Dir);
             Form = new IMPORT(null, 4326);
             Form.Show();
-            // Message boxes are answered No (or closed) and their text kept.
-            _boxes.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                    if (text != null)
-                    {
-                        Messages.Add((string)text.GetValue(f));
-                        f.DialogResult = DialogResult.No;
-                        f.Close();
-                        return;
-                    }
-                }
-            };
-            _boxes.Start();
         }
 
         internal static void Authorize()
@@ -79,10 +63,41 @@ namespace Tests
 
         public void Dispose()
         {
-            _boxes.Dispose();
+            Boxes.Dispose();
             Form.Dispose();
             Directory.SetCurrentDirectory(_old);
             Directory.Delete(Dir, true);
+        }
+    }
+
+    // Message boxes are answered No (or closed) and their text kept.
+    internal class MessageBoxes : IDisposable
+    {
+        internal readonly List<string> Messages = new List<string>();
+        private readonly Timer _timer = new Timer { Interval = 50 };
+
+        internal MessageBoxes()
+        {
+            _timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (text != null)
+                    {
+                        Messages.Add((string)text.GetValue(f));
+                        f.DialogResult = DialogResult.No;
+                        f.Close();
+                        return;
+                    }
+                }
+            };
+            _timer.Start();
+        }
+
+        public void Dispose()
+        {
+            _timer.Dispose();
         }
     }
 }

@@ -76,31 +76,11 @@ namespace Tests
         {
             File.WriteAllText(@"C:\Teltano\AgroCAD\Config\LANGUAGE.txt", language);
             LicenseSystem.StartLicenseSystem("AgroCAD");
-            string shown = null;
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
+            using (var boxes = new MessageBoxes())
             {
-                foreach (Form f in Application.OpenForms)
-                {
-                    if (f.Text == "title")
-                    {
-                        shown = MessageText(f);
-                        timer.Stop();
-                        f.Close();
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-            LicenseSystem.Logout("title");
-            timer.Dispose();
-            Assert.Equal(expected, shown);
-        }
-
-        // Mono's message box keeps its text in a private field.
-        private static string MessageText(Form box)
-        {
-            return (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                LicenseSystem.Logout("title");
+                Assert.Equal(new[] { expected }, boxes.Messages);
+            }
         }
 
         [Fact]

@@ -10,19 +10,14 @@ using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Actions;
-using VectorDraw.Professional.DynamicModule.objects;
 using NetTopologySuite.Geometries;
 using VectorDraw.Geometry;
 using System.Drawing.Printing;
 using Teltano.GeoAPI;
 using Microsoft.VisualBasic.Logging;
-using static Teltano.GeoAPI.GeoAPI;
-using Teltano.FieldData.SDK.Enums;
 using Microsoft.CSharp.RuntimeBinder;
 using AGE;
 using AGInterfaces;
-using VectorDraw.Serialize;
-using AGK.Excn;
 using AGK_Translation_Loader;
 
 namespace IxlaBex {

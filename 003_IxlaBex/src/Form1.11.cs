@@ -238,7 +238,7 @@ namespace IxlaBex {
                     MessageBox.Show(ex.ToString(), AGK_Translation_Loader.I18n.TXT("@GOFARM_string69"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             } finally {
-                commandEnd(_help: 42, v: true, h: true, c: true, p: true, sender: sender);
+                commandEnd(42, true, true, true, true, sender);
             }
         }
     }

@@ -4,44 +4,21 @@ using System.Linq;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using ColorPicker;
 using AGInterfaces;
-using VectorDraw.Professional.PropertyGrid.vdPropEditControls;
-using VectorDraw.Serialize;
 using VectorDraw.Generics;
 using VectorDraw.Actions;
-using VectorDraw.Professional.ActionCollection;
 using VectorDraw.Professional.Constants;
-using VectorDraw.Professional.ConstantCollection;
-using VectorDraw.Professional.ControlCollection;
-using VectorDraw.Professional.dialogs;
-using VectorDraw.Professional.dialogs.PropertiesDialog;
-using VectorDraw.Professional.Interface;
-using VectorDraw.Professional.Interfaces;
-using VectorDraw.Professional.IO;
-using VectorDraw.Professional.PropertyGrid;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdFigures;
-using VectorDraw.Professional.vdLicenseHolder;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
-using VectorDraw.Professional.vdToolbars;
-using VectorDraw.Professional.vdUtilities;
 using VectorDraw.Render;
-using VectorDraw.Professional.MacroCollection;
 using VectorDraw.Geometry;
 using vdCommandLine;
-using VectorDraw.Professional.ActionCollection.Grid;
-using VectorDraw.WinForms;
-using VectorDraw.Professional.ComponentModel;
 using System.Threading;
-using Teltano.LicenseSystem;
-using VectorDraw.Actions.vdCollections;
 using NetTopologySuite.Geometries;
 using AGK_Translation_Loader;
-using VectorDraw.Professional.vdCollections.vdUndoManager.UndoFigures;
 using Microsoft.VisualBasic;
-using VectorDraw.Professional.PropertyGridEditors;
 using Teltano.Shapefile;
 using System.Runtime.InteropServices.ComTypes;
 
@@ -50,7 +27,6 @@ namespace IxlaBex
 {
     public partial class Form1 : Form
     {
-        vdDocument doc;
         /// <summary>
         /// Interactive furrow command. Each outer round asks for closed field outlines, then each
         /// inner round asks for a reference polyline and an offset point, previews a guide, and on

@@ -15,19 +15,10 @@ using VectorDraw.Professional.vdFigures;
 using VectorDraw.Generics;
 using VectorDraw.Actions;
 using VectorDraw.Geometry;
-using VectorDraw.Serialize;
 using VDraw = VectorDraw.Professional;
 using VectorDraw.Professional.Constants;
-using VectorDraw.Professional.ControlObjects;
 using VectorDraw.Professional.vdCommandLine;
-using VectorDraw.Professional.vdDialogs;
-using VectorDraw.Professional.dbObjects;
-using VectorDraw.Professional.Tools;
-using VectorDraw.Professional.ObjectTypes;
-using VectorDraw.Professional.Components;
-using VectorDraw.Professional.vdAttributes;
 using Teltano.Shapefile;
-using Teltano.LicenseSystem;
 using Teltano.FieldData;
 using Teltano.GeoAPI;
 using AGInterfaces;
@@ -38,6 +29,8 @@ using System.Runtime.Remoting.Activation;
 using NetTopologySuite.IO;
 using NetTopologySuite.Geometries;
 using NetTopologySuite;
+using APObject = AGInterfaces.Models.CLASSIFICATION_DATA.APObject;
+using GeometryType = Teltano.GeoAPI.GeometryType;
 
 namespace IxlaBex
 {

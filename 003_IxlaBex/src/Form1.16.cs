@@ -10,19 +10,14 @@ using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
 using VectorDraw.Geometry;
 using VectorDraw.Render;
-using VectorDraw.Serialize;
 using VectorDraw.Generics;
 
 using VectorDraw;
-using VectorDraw.Form;
 using static AGK_Translation_Loader.I18n;
 
-using Origem;
-using LicenseSystem;
 using VectorDraw.Actions;
 using System.Data.OleDb;
 using VectorDraw.Professional.ActionUtilities;
-using Licensing;
 using AGK_Translation_Loader;
 using NetTopologySuite.Geometries;
 using AGE;

@@ -6,12 +6,9 @@ using NetTopologySuite.Operation.Polygonize;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using VdrawPro5;
-using VdrawPro5.vdGeometricTools;
 using vdControls;
 using VectorDraw.Actions;
 using VectorDraw.Geometry;
-using VectorDraw.Professional.ActionLocker;
 using VectorDraw.Professional.Actions;
 using VectorDraw.Professional.Constants;
 using VectorDraw.Professional.Dialogs;
@@ -19,9 +16,7 @@ using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
-using VectorDraw.Professional.vdUtilities;
 using VectorDraw.Render;
-using VectorDraw.Serialize;
 
 namespace IxlaBex
 {

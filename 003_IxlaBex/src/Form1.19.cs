@@ -11,7 +11,6 @@ using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
 using VectorDraw.Render;
-using VectorDraw.Serialize;
 using AGE;
 using AGK_Translation_Loader;
 using NetTopologySuite.Geometries;

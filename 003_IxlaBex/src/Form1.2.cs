@@ -3,19 +3,16 @@ using System.Windows.Forms;
 using VectorDraw.Geometry;
 using VectorDraw.Actions;
 using VectorDraw.Professional.vdFigures;
-using VectorDraw.Professional.vdActions;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
 using VectorDraw.Render;
-using VectorDraw.Serialize;
 using System.Drawing;
 using VectorDraw.Professional.Dialogs;
 using Microsoft.Win32;
 using VectorDraw.Professional.Control;
 using System.ComponentModel;
 using AGK_Translation_Loader;
-using VectorDraw.Professional.vdPrimitives;
 using System.Drawing.Drawing2D;
 
 
@@ -534,7 +531,7 @@ namespace IxlaBex
         /// <summary>
         /// Inicio de comando.
         /// </summary>
-        private void commandInit(string shortCut, bool clearPrev, bool clearGrip, bool clearOsnap, bool regen, object sender)
+        private void commandInit(string shortCut, bool clearPrev, bool clearGrip, bool clearOsnap, bool regen, object sender = null)
         {
             // Saved so commandEnd can put the user's snap mode back when defaultOsnap is true.
             // clearOsnap below overwrites doc.osnapMode, so this line must run before it.
@@ -576,7 +573,7 @@ namespace IxlaBex
         /// <summary>
         /// Fim do comando.
         /// </summary>
-        private void commandEnd(int lastbutton, bool clearPrev, bool clearGrips, bool defaultOsnap, bool regen, object sender)
+        private void commandEnd(int lastbutton, bool clearPrev, bool clearGrips, bool defaultOsnap, bool regen, object sender = null)
         {
             // lastButton is reset to 0 in commandInit and set here to the caller's value;
             // CommandLine_CommandExecute and Doc_ActionStart only act while it is greater than 0.

@@ -9,20 +9,11 @@ using VectorDraw.Professional.vdCollections;
 
 using VectorDraw.Professional.ActionUtilities;
 using VectorDraw.Professional.Control;
-using VectorDraw.Professional.dSetup;
-using VectorDraw.Professional.LayOut;
-using VectorDraw.Professional.PrintUtilities;
-using VectorDraw.Professional.TextEditor;
-using VectorDraw.Professional.Utilities;
-using VectorDraw.Professional.VectorObjects;
-using VectorDraw.Professional.vdEvent;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
-using VectorDraw.Professional.vdWindows;
 using VectorDraw.Professional.Constants;
 
-using VectorDraw.Serialize;
 using VectorDraw.Geometry;
 using VectorDraw.Actions;
 
@@ -48,15 +39,10 @@ using static VectorDraw.Professional.Constants.VdConstFill;
 using static VectorDraw.Professional.Constants.VdConstPlineFlag;
 using static VectorDraw.Professional.vdPrimaries.vdRenderUtility;
 using static VectorDraw.Professional.Constants.VdConstLayoutPrint;
-using static IxlaBex.Fields.FieldsControl;
 
-using GoFarm;
-using static GoFarm.Modules;
-using static GoFarm.Soils;
 using static System.Windows.Forms.MessageBoxIcon;
 using static System.Windows.Forms.MessageBoxButtons;
 using static System.Linq.Enumerable;
-using static GoFarm.Forms.browSoils;
 using System.Runtime.Remoting.Channels;
 
 namespace IxlaBex
@@ -75,10 +61,10 @@ namespace IxlaBex
 
             #region Variáveis
 
-            // The [1..] slice drops the first character of the translated text, so every key used
+            // Substring(1) drops the first character of the translated text, so every key used
             // this way must return at least one character.
-            doc.Prompt(I18n.TXT("@TRAMPLING_string1")[1..]);
-            doc.ToolTipText = I18n.TXT("@TRAMPLING_string1")[1..];
+            doc.Prompt(I18n.TXT("@TRAMPLING_string1").Substring(1));
+            doc.ToolTipText = I18n.TXT("@TRAMPLING_string1").Substring(1);
 
             StatusCode Status = doc.ActionUtility.getUserEntity(out vdFigure VdFigure, out gPoint POINT);
             doc.Prompt(I18n.TXT("@GOFARM_string23"));
@@ -90,8 +76,8 @@ namespace IxlaBex
 
                 return;
 
-            doc.Prompt(I18n.TXT("@TRAMPLING_string2")[1..]);
-            doc.ToolTipText = I18n.TXT("@TRAMPLING_string2")[1..];
+            doc.Prompt(I18n.TXT("@TRAMPLING_string2").Substring(1));
+            doc.ToolTipText = I18n.TXT("@TRAMPLING_string2").Substring(1);
 
             StatusCode Status2 = doc.ActionUtility.getUserEntity(out vdFigure VdFigure2, out gPoint POINT2);
             doc.Prompt(I18n.TXT("@GOFARM_string23"));
@@ -119,7 +105,7 @@ namespace IxlaBex
             }
             #endregion
 
-            vdSelection VdSel = cmdSelection(I18n.TXT("@TRAMPLING_string3")[1..], "USER");
+            vdSelection VdSel = cmdSelection(I18n.TXT("@TRAMPLING_string3").Substring(1), "USER");
 
             if (VdSel == null || VdSel.Count == 0)
                 return;
@@ -237,7 +223,7 @@ namespace IxlaBex
 
                 // An output ring whose ends are closer than 0.01 loses its repeated last point and
                 // is drawn with the closed flag instead. The input list is changed in place.
-                if (First(item).Distance(Last(item)) < 0.01)
+                if (item.First().Distance(item.Last()) < 0.01)
                 {
                     item.RemoveAt(item.Count - 1);
                     S1Isclosed = 1;
@@ -254,7 +240,7 @@ namespace IxlaBex
                 {
                     int S1Isclosed = 0;
 
-                    if (First(item).Distance(Last(item)) < 0.01)
+                    if (item.First().Distance(item.Last()) < 0.01)
                     {
                         item.RemoveAt(item.Count - 1);
                         S1Isclosed = 1;
@@ -276,7 +262,7 @@ namespace IxlaBex
                 {
                     int S1Isclosed = 0;
 
-                    if (First(item).Distance(Last(item)) < 0.01)
+                    if (item.First().Distance(item.Last()) < 0.01)
                     {
                         item.RemoveAt(item.Count - 1);
                         S1Isclosed = 1;
@@ -300,7 +286,7 @@ namespace IxlaBex
                 {
                     int S1Isclosed = 0;
 
-                    if (First(item).Distance(Last(item)) < 0.01)
+                    if (item.First().Distance(item.Last()) < 0.01)
                     {
                         item.RemoveAt(item.Count - 1);
                         S1Isclosed = 1;
@@ -386,7 +372,7 @@ namespace IxlaBex
 
                 if (Resp == 1)
                 {
-                    vdSelection VdSel = cmdSelection(I18n.TXT("@AGENGINE_035")[1..], "USER");
+                    vdSelection VdSel = cmdSelection(I18n.TXT("@AGENGINE_035").Substring(1), "USER");
                     if (VdSel == null || VdSel.Count == 0)
                         return;
 
@@ -434,7 +420,7 @@ namespace IxlaBex
 
                             // The engine output is closed the same way as in trampling: a
                             // near-repeated end point becomes the closed flag.
-                            if (First(NOK[i]).Distance(Last(NOK[i])) < 0.01)
+                            if (NOK[i].First().Distance(NOK[i].Last()) < 0.01)
                             {
                                 NOK[i].RemoveAt(NOK[i].Count - 1);
                                 S1Isclosed = 1;

@@ -5,12 +5,9 @@ using System.Linq;
 using System.Windows.Forms;
 
 using AGk = AGK_Translation_Loader;	//MULTILINGUA
-using AGE = AGE;
 using NTS = NetTopologySuite;
 using VDP = VectorDraw.Professional;
-using VDW = VectorDraw.WinForms;
 
-using Teltano.LicenseSystem.Client;	//LICENCA
 using System.Text.RegularExpressions;	//LICENCA - REGEX
 using System.IO;						//LICENCA - PATH
 
@@ -19,20 +16,16 @@ using VectorDraw.Professional.vdObjects;
 
 using VectorDraw.Professional.ActionUtilities;
 using VectorDraw.Professional.Constants;
-using VectorDraw.Professional.ComponentModel;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdCollections;
 
 using VectorDraw.Geometry;
 using VectorDraw.Professional.Dialogs;
-using VectorDraw.Professional.Utilities;
 
 using Sys=System;
 using VisualBasic=Microsoft.VisualBasic;
 
-using VectorDraw.Professional.vdSnapping;
 using VectorDraw.Actions;
-using VectorDraw.Professional.CommandLine;
 
 
 

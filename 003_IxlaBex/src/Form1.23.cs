@@ -15,10 +15,10 @@
 	using VectorDraw.Professional.vdCollections;
 	using AGInterfaces;
 	using AGE;
-	using Teltano.GeoAPI.Features;
 	using VDOPEN = VectorDraw.Professional.Constants.VdConstPlineFlag;
 	using ACTION = VectorDraw.Actions.VdConstAction;
 	using Teltano.Shapefile;
+	using APObject = AGInterfaces.Models.CLASSIFICATION_DATA.APObject;
 
 	#endregion 
 
@@ -136,7 +136,7 @@
         private void setObjectClassification(vdFigure prevVdFigure, vdFigure newVdFigure, bool copyCoords = true)
         {
 
-            APObject appObj = AGENGINE._CLA_DATA.APObjects.Find(ob => ob.Code == prevVdFigure.Handle.ToString());
+            APObject appObj = ((List<APObject>)AGENGINE._CLA_DATA.APObjects).Find(ob => ob.Code == prevVdFigure.Handle.ToString());
 
             // Figures without a classification record are ignored silently.
             if (appObj != null)

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using AGE;
 using AGInterfaces;
 using AGK_Translation_Loader;
-using LicenseSystem;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Operation.Buffer;
 using Teltano.FieldData;
@@ -25,6 +24,8 @@ using Layer = VectorDraw.Professional.vdPrimaries.vdLayer;
 using Point = Teltano.FieldData.Point;
 using Polyline = VectorDraw.Professional.vdFigures.vdPolyline;
 using Text = VectorDraw.Professional.vdFigures.vdText;
+using APObject = AGInterfaces.Models.CLASSIFICATION_DATA.APObject;
+using CLASSIFICATION_DATA = AGInterfaces.Models.CLASSIFICATION_DATA;
 
 namespace IxlaBex
 {

@@ -8,7 +8,6 @@ using System.IO;
 using System.Windows.Forms;
 using Teltano;
 using Teltano.GeoAPI;
-using IxlaBex.Properties;
 using VectorDraw.Actions;
 using VectorDraw.Geometry;
 using VectorDraw.Professional.Constants;

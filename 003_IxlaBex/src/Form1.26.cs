@@ -1,8 +1,5 @@
 #define TRACE
 
-using AG.CAD;
-using AGE.AGK_Login.Forms;
-using AGE.Geo;
 using AGK_Translation_Loader;
 using System;
 using System.Collections.Generic;
@@ -12,21 +9,16 @@ using System.Linq;
 using System.Windows.Forms;
 using Teltano.FieldData;
 using Teltano.Shapefile;
-using IxlaBex.Properties;
 using VdProControl;
 using VectorDraw.Actions;
-using VectorDraw.Actions.Commands;
 using VectorDraw.Generics;
 using VectorDraw.Geometry;
-using VectorDraw.Professional.CADAddin;
 using VectorDraw.Professional.Constants;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
 using VectorDraw.Render;
-using VectorDraw.Serialize;
-using Configuration = AGK_Translation_Loader.Configuration;
 #pragma warning disable  CA1416
 
 namespace IxlaBex
@@ -74,7 +66,7 @@ namespace IxlaBex
             }
             finally
             {
-                commandEnd("GOBGI", true, true, true, true, sender);
+                commandEnd(132, true, true, true, true, sender);
             }
 		}
 
@@ -239,7 +231,7 @@ namespace IxlaBex
             }
             finally
             {
-                commandEnd("GOBGR", true, true, true, true, sender);
+                commandEnd(139, true, true, true, true, sender);
             }
 		}
 
@@ -282,7 +274,7 @@ namespace IxlaBex
 			}
 			finally
 			{
-				commandEnd("PASTEOBJECTS", true, true, true, true, sender);
+				commandEnd(133, true, true, true, true, sender);
 			}
 		}
 
@@ -383,7 +375,7 @@ namespace IxlaBex
 			}
 			finally
 			{
-				commandEnd("GOTRK", true, true, true, true, sender);
+				commandEnd(134, true, true, true, true, sender);
 			}
 		}
 
@@ -456,7 +448,7 @@ namespace IxlaBex
 			}
 			finally
 			{
-				commandEnd("DELV", true, false, false, true, sender);
+				commandEnd(135, true, false, false, true, sender);
 			}
 		}
 
@@ -549,7 +541,7 @@ namespace IxlaBex
 			}
 			finally
 			{
-				commandEnd("INSV", true, false, true, true, sender);
+				commandEnd(136, true, false, true, true, sender);
 			}
 		}
 
@@ -623,7 +615,7 @@ namespace IxlaBex
 			}
 			finally
 			{
-				commandEnd("GOBPL", true, false, true, true, sender);
+				commandEnd(137, true, false, true, true, sender);
 			}
 		}
 
@@ -788,7 +780,7 @@ namespace IxlaBex
 			}
 			finally
 			{
-				commandEnd("GOJPL", true, true, true, true, sender);
+				commandEnd(138, true, true, true, true, sender);
 			}
 		}
 
@@ -820,7 +812,7 @@ namespace IxlaBex
 			}
 			finally
 			{
-				commandEnd("PIN", true, true, true, true, sender);
+				commandEnd(140, true, true, true, true, sender);
 			}
 		}
         

@@ -8,26 +8,13 @@ using System.Net.NetworkInformation;
 using System.Resources;
 using System.Windows.Forms;
 using AGE;
-using AGK_Application;
-using AGK_Setup;
-using LicenceController;
-using Teltano.ServicosGraficos;
-using IxlaBex.Model;
-using IxlaBex.Properties;
-using TMZ;
 using VectorDraw.Actions;
 using VectorDraw.Geometry;
-using VectorDraw.Help;
 using VectorDraw.Professional.Constants;
-using VectorDraw.Professional.ControlCollection;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
-using VectorDraw.Serialize;
-using vdPropertyGridLib;
-using VDrawBaseControl;
-using static AGE.AREAS;
 
 namespace IxlaBex {
 	public partial class Form1 : Form {
@@ -142,9 +129,9 @@ namespace IxlaBex {
 						LLAYERS.Add(doc.Layers[i].Name);
 					// The dialog reads its layer choices from this static list, so the list must
 					// be filled before the dialog is created.
-					AGE.AREAS.LLAYERS = LLAYERS;
+					AGAreaManager.AREAS.LLAYERS = LLAYERS;
 
-					AGE.AREAS dlg = new AGE.AREAS();
+					AGAreaManager.AREAS dlg = new AGAreaManager.AREAS();
 					dlg.ShowDialog();
 
 					// The dialog's result is read from the engine's static return record. A value
@@ -229,7 +216,7 @@ namespace IxlaBex {
 			List<List<string>> lvalores = new List<List<string>>();
 			double soma = 0.0;
 
-			foreach (ITEMTAB i in AGE.AREAS.TABAREAS)
+			foreach (AGAreaManager.AREAS.ITEMTAB i in AGAreaManager.AREAS.TABAREAS)
 			{
 				List<List<NetTopologySuite.Geometries.Coordinate>> ASOMA_COORDS = new List<List<NetTopologySuite.Geometries.Coordinate>>();
 
@@ -624,7 +611,7 @@ namespace IxlaBex {
  						MessageBoxButtons.OK, MessageBoxIcon.Error);
  			}
 			finally {
-				commandEnd(cmdNo: 148, aweak: true, redraw: true, doevents: true, setLayer: true, sender: sender);
+				commandEnd(148, true, true, true, true, sender);
 			}
 		}
 

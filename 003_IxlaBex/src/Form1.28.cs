@@ -7,21 +7,15 @@ using System.Diagnostics.PerformanceData;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using IxlaBex.Properties;
 using VectorDraw.Actions;
 using VectorDraw.Geometry;
 using VectorDraw.Professional.Constants;
-using VectorDraw.Professional.PromptForms;
-using VectorDraw.Professional.vdAddInManager;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
 using AGK_Translation_Loader;
 using System.Linq;
-using VectorDraw.Command;
-using VectorDraw.Professional.ToolBar;
-using GalteVo;
 using vdFigures = VectorDraw.Professional.vdFigures;
 
 namespace IxlaBex
@@ -36,7 +30,7 @@ namespace IxlaBex
         {
             if (!verifyLogin(true)) return;
             buttonHelpLink("GOSEP");
-            VectorDraw.Command.CmdStruct cmdStruct = commandInit("GOSEP", true, true, false, true, sender);
+            commandInit("GOSEP", true, true, false, true, sender);
             try
             {
                 vdSelection selPlines = cmdSelection(I18n.TXT("@GOFARM_string3").Substring(1), "USER");
@@ -113,7 +107,7 @@ namespace IxlaBex
         {
             if (!verifyLogin(true)) return;
             buttonHelpLink("GOCVT");
-            VectorDraw.Command.CmdStruct cmdStruct = commandInit("GOCVT", true, true, false, true, sender);
+            commandInit("GOCVT", true, true, false, true, sender);
             try
             {
                 AGE.CVTCOORDS cvtCoordsDLG = new AGE.CVTCOORDS();
@@ -232,7 +226,7 @@ namespace IxlaBex
         {
             if (!verifyLogin(true)) return;
             buttonHelpLink("GODVC");
-            VectorDraw.Command.CmdStruct cmdStruct = commandInit("GODVC", true, true, false, true, sender);
+            commandInit("GODVC", true, true, false, true, sender);
             try
             {
                 DVC dlshape = new DVC();
@@ -502,7 +496,7 @@ namespace IxlaBex
         {
             if (!verifyLogin(true)) return;
             buttonHelpLink("GOCRO");
-            VectorDraw.Command.CmdStruct cmdStruct = commandInit("GOCRO", true, true, false, true, sender);
+            commandInit("GOCRO", true, true, false, true, sender);
             try
             {
                 double selAngle = -1;
@@ -616,7 +610,7 @@ namespace IxlaBex
         {
             if (!verifyLogin(true)) return;
             buttonHelpLink("GOSID");
-            VectorDraw.Command.CmdStruct cmdStruct = commandInit("GOSID", true, true, false, true, sender);
+            commandInit("GOSID", true, true, false, true, sender);
             try
             {
                 vdLayer selfIntLayout = criaLayer("SELF-INTERSECTS", false, Color.Red);
@@ -670,7 +664,7 @@ namespace IxlaBex
         {
             if (!verifyLogin(true)) return;
             buttonHelpLink("GOMAT");
-            VectorDraw.Command.CmdStruct cmdStruct = commandInit("GOMAT", true, false, false, true, sender);
+            commandInit("GOMAT", true, false, false, true, sender);
             try
             {
                 while (true)

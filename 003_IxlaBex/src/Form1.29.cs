@@ -9,7 +9,6 @@ using VectorDraw.Professional.vdPrimaries;
 using VectorDraw.Geometry;
 using VectorDraw.Generics;
 using VectorDraw.Actions;
-using VectorDraw.Professional.vdColors;
 using System.Collections.Generic;
 
 using AGInterfaces;

@@ -24,15 +24,12 @@ using VectorDraw.Professional.ActionUtilities;
 using VectorDraw.Professional.Actions;
 using VectorDraw.Professional.Constants;
 using VectorDraw.Professional.Control;
-using VectorDraw.Professional.GraphicsDevice;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
-using VectorDraw.Professional.vdUCS;
-using VectorDraw.Professional.vdVaCollection;
 using VectorDraw.Render;
-using VectorDraw.Serialize;
+using APObject = AGInterfaces.Models.CLASSIFICATION_DATA.APObject;
 
 namespace IxlaBex
 {

@@ -81,7 +81,7 @@ namespace IxlaBex
 
                 // The outgoing drawing keeps its command script and last command, so switching
                 // back to it restores them.
-                oldActiveItem.CS = CommandScript;
+                oldActiveItem.CS = _CS;
                 oldActiveItem.LastCommand = lastButton;
 
                 #region Change old active button colors
@@ -107,7 +107,7 @@ namespace IxlaBex
                 doc = activeVdControl.FrameControl.BaseControl.ActiveDocument;
                 
                 // Set old and new active cs
-                CommandScript = newActiveItem.CS;
+                _CS = newActiveItem.CS;
 
                 lastButton = newActiveItem.LastCommand;
 
@@ -314,7 +314,7 @@ namespace IxlaBex
                     activeVdControl = newActiveDrawingItem.ProControl;
                     doc = activeVdControl.FrameControl.BaseControl.ActiveDocument;
                      
-                    CommandScript = newActiveDrawingItem.CS;
+                    _CS = newActiveDrawingItem.CS;
                     lastButton = newActiveDrawingItem.LastCommand;
                     defineLayers(false);
 

@@ -13,15 +13,14 @@ using VectorDraw.Render;
 using VectorDraw.Generics;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdPrimaries;
-using VectorDraw.Professional.MenuSystem;
 using VectorDraw.Professional.ActionUtilities;
-using VectorDraw.Professional.PromptUI;
 using VectorDraw.Professional.Control;
 using Teltano.Shapefile;
 using Teltano.Licensing;
 using System.IO.Compression;
 using Teltano.GeoAPI;
 using AGK_Translation_Loader;
+using Point = System.Drawing.Point;
 
 namespace IxlaBex
 {
@@ -495,7 +494,7 @@ namespace IxlaBex
                 // drawingControlItems while the loop runs.
                 for (int i = drawingControlItems.Count - 1; i >= 0; i--)
                 {
-                    VdFramedControl vdFramedControl = drawingControlItems[i].ProControl;
+                    VdProControl.VdProControl vdFramedControl = drawingControlItems[i].ProControl;
                     vdDocument doc = vdFramedControl.FrameControl.BaseControl.ActiveDocument;
                     if (doc.IsModified == false)
                     {

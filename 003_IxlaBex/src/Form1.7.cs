@@ -24,6 +24,7 @@ using VDRAP6URD = VectorDraw.Professional.vdPrimaries;
 using VDRAWI5FI = VectorDraw.Professional.vdFigures;
 using VDRAWI5OBJ = VectorDraw.Professional.vdObjects;
 using agEngine = AGE.AGENGINE;
+using APObject = AGInterfaces.Models.CLASSIFICATION_DATA.APObject;
 
 namespace IxlaBex
 {
@@ -116,7 +117,7 @@ namespace IxlaBex
 
                 // CLA state is shared engine state. It is reset on every open so that objects from
                 // a previous drawing are not carried over.
-                agEngine._CLA_DATA.APObjects = new List<AGE.APObject>();
+                agEngine._CLA_DATA.APObjects = new List<APObject>();
                 agEngine.AGE_CLA_FILENAME = "";
 
                 //Inicializara a variavel 'agEngine.AGE_CLA_FILENAME' com base em uma nova convenção de nome

@@ -9,15 +9,9 @@ using VectorDraw.Geometry;
 using VectorDraw.Professional.Actions;
 using VectorDraw.Professional.Constants;
 using VectorDraw.Professional.Dialogs;
-using VectorDraw.Professional.dmUtils;
 using VectorDraw.Professional.vdCollections;
-using VectorDraw.Professional.vdDialogs;
-using VectorDraw.Professional.vdEvents;
-using VectorDraw.Professional.vdLSPEngine;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
-using VectorDraw.Professional.vdViews;
-using VectorDraw.Professional.vdVisualLsp;
 using AGK_Translation_Loader;
 
 namespace IxlaBex

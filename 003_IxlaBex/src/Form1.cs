@@ -11,56 +11,21 @@ using AGAreaManager;
 using AGE;
 using AGInterfaces;
 using AGK_Translation_Loader;
-using CopyClipCustom;
-using GeoFieldData;
-using GO.UI;
-using GoAMO;
-using GoBOU;
-using GoCLS;
-using GoCoV;
-using GoDIV;
-using GoEXP;
-using GoFSH;
-using GoGAP;
-using GoIMP;
-using GoMET;
-using GoPUB;
-using GoRoA;
-using GoSOB;
-using GoTRI;
-using GoTRT;
-using GoVER;
-using GoWT;
 using Teltano;
 using Teltano.FieldData;
-using Teltano.GeoAPI.Geometries;
 using Teltano.Licensing;
 using Teltano.Shapefile;
-using Teltano.Shapefile.Helpers;
-using Teltano.Shapefile.Types;
-using VdErrorHandler;
 using VectorDraw.Actions;
-using VectorDraw.Actions.Utility;
-using vdCmdLine.vdForms;
 using VectorDraw.Generics;
-using vdPrinting;
 using VectorDraw.Geometry;
 using VectorDraw.Professional.ActionUtilities;
-using VectorDraw.Professional.Command;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
-using VectorDraw.Professional.vdViewPorts;
 using VectorDraw.Render;
-using VectorDraw.Serialize;
-using VectorDraw.Symbology;
-using VectorDraw.TrueType;
-using VDrawForms.Internal;
-using VdPropertyGrid.CommandResult;
-using vdDrawingAreaTool;
-using IxlaBex.Properties;
 using Point = System.Drawing.Point;
+using LicenseProvider = Teltano.Licensing.LicenseProvider;
 
 namespace IxlaBex
 {
@@ -132,6 +97,10 @@ namespace IxlaBex
         private Point dragFormPoint;
         private gPoint originCopyClipPoint = null;
 
+        /// <summary>
+        /// Holds the first point picked in getSelectedDistance, so the ChangeCoord handler can see
+        /// it while the second point is picked.
+        /// </summary>
         private gPoint userpointOne;
         private gPoint userpointTwo;
 
@@ -164,7 +133,7 @@ namespace IxlaBex
         public int controls = 0;
         public int drawingsCount = 0;
 
-        public vdFramedControl activeVdControl = null;
+        public VdProControl.VdProControl activeVdControl = null;
 
         int panelsWidth = 120;
         int panelsHeight = 30;
@@ -397,6 +366,8 @@ namespace IxlaBex
             // The splash is shown before translations load and before InitializeComponent, so it
             // is visible during the whole start-up.
             AGE.AGENGINE.AGE_SPLASH();
+            // The engine keeps the classification data in the import program's own type.
+            AGE.AGENGINE._CLA_DATA = new AGInterfaces.Models.CLASSIFICATION_DATA();
             // Invariant culture fixes the decimal point as '.' for all number parsing and
             // formatting on the UI thread, whatever the Windows regional settings are.
             Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;

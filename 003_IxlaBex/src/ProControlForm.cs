@@ -9,6 +9,7 @@ namespace IxlaBex
     public partial class ProControlForm : Form
     {
         private Form refForm;
+        private VdProControl.VdProControl NewProControl;
         private IContainer components = null;
 
         public ProControlForm()

@@ -18,7 +18,7 @@ using VectorDraw.Professional.vdPrimaries;
 
 namespace VectorDraw.Professional.vdObjects
 {
-    public class vdCommandAction
+    public partial class vdCommandAction
     {
         static List<vdFigure> clipboard = new List<vdFigure>();
         static gPoint clipboardBase = new gPoint();

@@ -1,7 +1,7 @@
 // Plain stand-in for the CAD component VectorDraw (namespace VectorDraw.Professional.vdObjects): the
-// document with its layers, layouts, blocks, images, user tables, selections, view, undo history and
-// events. Open/Save write the drawing as JSON (Newtonsoft.Json; only this library's types are read
-// back); undo keeps JSON snapshots taken at Undo("begin")/Undo("end"). No DWG file is read or written.
+// document with its layers, layouts, blocks, images, user tables, selections, view, undo history,
+// point style and events. Open/Save write the drawing as JSON (Newtonsoft.Json; only this library's
+// types are read back); undo keeps JSON snapshots taken at Undo("begin")/Undo("end"). No DWG file is read or written.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -192,6 +192,8 @@ namespace VectorDraw.Professional.vdObjects
             internal vdLayer ActiveLayer;
             internal vdLayout ActiveLayOut;
             internal ulong NextHandle = 1;
+            internal int PointMode;
+            internal double PointSize;
         }
 
         Content c;
@@ -233,6 +235,8 @@ namespace VectorDraw.Professional.vdObjects
         public vdLayout ActiveLayOut { get => c.ActiveLayOut; set { c.ActiveLayOut = value ?? c.Model; Redraw(true); } }
         public vdLayout ActionLayout => ActiveLayOut;
         internal vdLayer ActiveLayer => c.ActiveLayer;
+        internal int PointMode { get => c.PointMode; set => c.PointMode = value; }
+        internal double PointSize { get => c.PointSize > 0 ? c.PointSize : 4; set => c.PointSize = value; }
         public void SetActiveLayer(vdLayer layer) { c.ActiveLayer = layer ?? c.ActiveLayer; }
         public vdSelections Selections { get; } = new vdSelections();
         public vdHatchPatterns HatchPatterns { get; } = new vdHatchPatterns();
@@ -505,6 +509,14 @@ namespace VectorDraw.Professional.vdObjects
             vdBlock b = Blocks.Add(Path.GetFileNameWithoutExtension(fileName));
             foreach (vdFigure f in other.Model.Entities.Where(f => !f.Deleted)) b.Entities.Add(Import(f));
             return b;
+        }
+
+        // A new drawing with copies of the figures (and their layers and blocks by name), written to the file.
+        internal bool WriteCopy(string fileName, IEnumerable<vdFigure> figures)
+        {
+            vdDocument d = new vdDocument(null);
+            foreach (vdFigure f in figures) d.Model.Entities.Add(d.Import(f));
+            return d.Write(fileName);
         }
 
         // A figure from another document: a fresh copy whose layer (and block) are this document's ones of the same name.

@@ -330,6 +330,7 @@ namespace VectorDraw.Professional.vdFigures
         public gPoint InsertionPoint { get; set; } = new gPoint();
         internal override gPoints Outline() { return new gPoints { InsertionPoint }; }
         internal override void Transform(Matrix m) { InsertionPoint = m.Transform(InsertionPoint); }
+        public override void Draw(vdRender render) { render.Mark(InsertionPoint, DrawColor, doc?.PointMode ?? 0, doc?.PointSize ?? 4, HighLight ? 3 : 1); }
     }
 
     public class vdText : vdFigure

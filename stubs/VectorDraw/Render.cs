@@ -1,6 +1,7 @@
 // Plain stand-in for the CAD component VectorDraw (namespace VectorDraw.Render): the render only maps
 // world to screen for the drawing control and paints figure vertices as lines and points, with the
-// pen colour pushed last or the figure's own colour. No fills, text or line types are drawn.
+// pen colour pushed last or the figure's own colour; point figures get the document's point style.
+// No fills, text or line types are drawn.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -32,6 +33,22 @@ namespace VectorDraw.Render
             {
                 if (lines && pts.Length > 1) graphics.DrawLines(pen, pts);
                 else foreach (PointF p in pts) { graphics.DrawLine(pen, p.X - 2, p.Y, p.X + 2, p.Y); graphics.DrawLine(pen, p.X, p.Y - 2, p.X, p.Y + 2); }
+            }
+        }
+
+        // A point drawn in the document's point style: 0 plus, 1 dot, 2 cross, 3 circle, 4 square, 5 nothing.
+        internal void Mark(gPoint p, Color own, int mode, double size, float width)
+        {
+            PointF q = ToScreen(p);
+            float h = (float)size / 2;
+            if (graphics == null || mode == 5 || Math.Abs(q.X) > 1e6 || Math.Abs(q.Y) > 1e6) return;
+            using (Pen pen = new Pen(Color.FromArgb(255, pens.Count > 0 ? pens.Peek() : own), width))
+            {
+                if (mode == 0) { graphics.DrawLine(pen, q.X - h, q.Y, q.X + h, q.Y); graphics.DrawLine(pen, q.X, q.Y - h, q.X, q.Y + h); }
+                else if (mode == 1) graphics.DrawRectangle(pen, q.X - 0.5f, q.Y - 0.5f, 1, 1);
+                else if (mode == 2) { graphics.DrawLine(pen, q.X - h, q.Y - h, q.X + h, q.Y + h); graphics.DrawLine(pen, q.X - h, q.Y + h, q.X + h, q.Y - h); }
+                else if (mode == 3) graphics.DrawEllipse(pen, q.X - h, q.Y - h, 2 * h, 2 * h);
+                else graphics.DrawRectangle(pen, q.X - h, q.Y - h, 2 * h, 2 * h);
             }
         }
 
