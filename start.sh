@@ -11,7 +11,7 @@ mkdir -p run/'C:\Teltano\AgroCAD\Data'
 case "${1:-import}" in
   import)
     bin=001_AGInterfaces/bin/Debug/net48
-    mkdir -p "$bin/CONFIG"
+    mkdir -p "$bin/CONFIG" "$bin/DLLs\\Plugins"
     cp 001_AGInterfaces/CONFIG/COORDINATE_SYSTEMS.txt "$bin/CONFIG\\COORDINATE_SYSTEMS.txt"
     cd run && exec mono "../$bin/AGInterfaces.exe"
     ;;

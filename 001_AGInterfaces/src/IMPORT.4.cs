@@ -28,7 +28,9 @@ namespace AGInterfaces
 
 
             TreeNode[] nodesSelected = null;
-            var _fields = new List<Trimble.Ag.FarmModel.Field>();
+            // Fields with no farm are collected here and placed under a "not defined" client and
+            // farm after the loop.
+            var _fields = _catalog.Fields.Where(x => x.Farm == null).OrderBy(x => x.Name).ToList();
 
             var _grower = _catalog.Clients.OrderBy(x => x.Name).ToList();
             for (var i = 0; i < _grower.Count; i++)
@@ -51,10 +53,6 @@ namespace AGInterfaces
                         nodeCouncil = nodeRoot.Nodes.Add(farm.Name.ToLowerInvariant(), farm.Name);
                     else
                         nodeCouncil = nodesSelected[0];
-
-                    // Fields with no farm are collected here and placed under a "not defined"
-                    // client and farm after the loop.
-                    _fields = _catalog.Fields.Where(x => x.Farm == null).OrderBy(x => x.Name).ToList();
 
                     var _wards = _catalog.Fields.Where(x => x.Farm != null && x.Farm.Key == farm.Key).OrderBy(x => x.Name).ToList();
                     foreach (var field in _wards)

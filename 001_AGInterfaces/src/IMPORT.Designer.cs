@@ -169,7 +169,7 @@ namespace AGInterfaces
 						btnConvert.Enabled = true;
 					}
 					
-					if(filesDat.Length > 0)
+					else if(filesDat.Length > 0)
                     {
 						ckbSubfolders.Enabled = false;
 						ckbWorkStatus.Enabled = true;
@@ -686,7 +686,14 @@ namespace AGInterfaces
 				case Brands.Name.VALTRA:
 				case Brands.Name.FENDT:
 				case Brands.Name.MASSEY:
-					ReadSHP(lFeaturesets);
+					if (_impInstance is ADAPT)
+					{
+						ReadAdapt(lFeaturesets);
+					}
+					else
+					{
+						ReadSHP(lFeaturesets);
+					}
 					break;
 				case Brands.Name.VERION:
 					ReadVERION(lFeaturesets);

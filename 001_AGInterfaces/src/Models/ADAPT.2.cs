@@ -272,6 +272,7 @@ namespace AGInterfaces.Models
                                 }
                                 else
                                 {
+                                    op1.LOPDATAS.Add(op);
                                     if (op1.PRODUTO_ID != null && produto != null)
                                     {
                                         if (produto.Id?.ReferenceId != null)

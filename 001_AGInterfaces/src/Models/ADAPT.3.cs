@@ -381,7 +381,7 @@ namespace AGInterfaces.Models
 
         private (bool, Featureset) ExtraiBoundaries(IDS fieldContent)
         {
-            var feat = new Featureset(GeometryType.LINE);
+            var feat = new Featureset(GeometryType.POLYGON);
             var retorno = false;
             var extracted = new List<LINHAS>();
             var item = fieldContent.LIMITES;
@@ -539,7 +539,7 @@ namespace AGInterfaces.Models
                     }
                 }
             }
-            // No extracted line means false and an empty line featureset.
+            // No extracted ring means false and an empty polygon featureset.
             if (extracted.Count > 0)
             {
                 // Only the first point of the first extracted line is used to check and resolve

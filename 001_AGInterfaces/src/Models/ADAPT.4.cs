@@ -198,7 +198,7 @@ namespace AGInterfaces.Models
 
         /// <summary>
         /// Converts flag reference layers into one featureset. Multipoints become points, polygon
-        /// exterior rings become boundary lines, and line strings become lines. When several kinds
+        /// exterior rings become boundary polygons, and line strings become lines. When several kinds
         /// are present, the last one converted, in the order points, boundaries, lines, is
         /// returned.
         /// </summary>
@@ -322,9 +322,8 @@ namespace AGInterfaces.Models
                 }
 
                 goj.EPSG = EPSG_OUT;
-                // Boundary rings are passed as line geometry, not polygons, and are labelled with
-                // the flags type text.
-                goj = ToFeatureset(BOUNDARY, CLIENTE, FAZENDA, TALHAO, I18n.TXT("@Adapt_obj_Flags"), GeometryType.Lines, dataHoraBoundary, EPSG_OUT);
+                // Boundary rings are passed as polygons.
+                goj = ToFeatureset(BOUNDARY, CLIENTE, FAZENDA, TALHAO, I18n.TXT("@Adapt_obj_Flags"), GeometryType.Polygon, dataHoraBoundary, EPSG_OUT);
                 imported = true;
             }
             if (INTERCALAD.Count > 0)

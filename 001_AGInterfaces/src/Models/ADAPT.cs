@@ -199,7 +199,7 @@ namespace AGInterfaces.Models
         /// </summary>
         internal void CarregaPlugins()
         {
-            _pluginFactory = new PluginFactory(@"C:\Teltano\AgEngine\DLLs\Plugins");
+            _pluginFactory = new PluginFactory(_pathAdaptPlugins);
             try
             {
                 if (_tipoGS == PluginFormat.GS3_2630)

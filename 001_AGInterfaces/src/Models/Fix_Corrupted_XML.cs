@@ -74,7 +74,7 @@ namespace AGInterfaces.Models
                 // It should be :
                 // Node.Value='bt_ man'' (FIXED)
                 if (!xmlEx.Message.Contains("'@'"))
-                    lineFixed = lineError.Substring(0, linePosition - 1) + lineError.Substring(linePosition);
+                    lineFixed = lineError.Substring(0, linePosition) + lineError.Substring(linePosition + 1);
                 else { lineFixed = lineError.Replace("@", "A"); }
 
                 lines[lineNumber] = lineFixed;
