@@ -377,7 +377,7 @@ namespace IxlaBex {
                 StatusCode STATUS1 = doc.ActionUtility.getUserPoint(out INSERT);
                 doc.Prompt(I18n.TXT("@GOFARM_string23"));
                 doc.ToolTipText = "";
-                if (STATUS1 == StatusCode.Normal || INSERT == null) return;
+                if (STATUS1 != StatusCode.Success || INSERT == null) return;
 
                 // CHAMAR A MACRO PARA CRIAR A TABELA
                 List<List<string>> AUX = new List<List<string>>();

@@ -70,11 +70,10 @@ namespace IxlaBex
                     status = doc.ActionUtility.getUserPoint(out point);
                     if (status == StatusCode.Yes && point != null)
                     {
-                        localPTS.Add(new Coordinate(point.x, point.y));
                         // Each picked point is snapped to the closest point of the chosen
-                        // polyline. The marker is drawn there, but the unsnapped pick is what gets
-                        // passed to the split.
-                        Coordinate ptImanh = AGENGINE.AGE_CLOSEST_POINT(allPTS, localPTS.Last());
+                        // polyline; the marker is drawn there and the split is made there.
+                        Coordinate ptImanh = AGENGINE.AGE_CLOSEST_POINT(allPTS, new Coordinate(point.x, point.y));
+                        localPTS.Add(ptImanh);
                         VectorDraw.Geometry.gPoint pt2 = new VectorDraw.Geometry.gPoint(ptImanh.X, ptImanh.Y);
                         // Yellow markers only show the picks while the command runs; all of them
                         // are deleted once the split is done.

@@ -118,16 +118,14 @@ namespace IxlaBex {
                             VectorDraw.Professional.vdFigures.vdPolyline pl = SELEC[count] as VDP.vdFigures.vdPolyline;
                             if(pl != null)
                             {
-                                // The selection is split by comparing with the first pick's layer.
-                                // Polylines not on LAYER_DEST go to LDEST, and those on it go to
-                                // LORIG. If the first pick was not a polyline, LAYER_DEST is null
-                                // and nearly every polyline goes to LDEST. LAYER_ORIG is not used
-                                // in the split.
-                                if (pl.Layer !=LAYER_DEST)
+                                // The selection is split by the layers of the two picks: polylines
+                                // on LAYER_DEST go to LDEST, those on LAYER_ORIG to LORIG, and the
+                                // rest are ignored. If both picks share a layer, LORIG stays empty.
+                                if (pl.Layer == LAYER_DEST)
                                 {
                                     LDEST.Add(pl);
                                 }
-                                else
+                                else if (pl.Layer == LAYER_ORIG)
                                 {
                                     LORIG.Add(pl);
                                 }

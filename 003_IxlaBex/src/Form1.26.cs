@@ -350,10 +350,9 @@ namespace IxlaBex
                                     {
                                         valor = new vdXProperty();
                                         valor.Name = "RATE";
-                                        // RATE stores the source line's length, not the strip's,
-                                        // and is only written when the new polyline has no RATE
-                                        // yet.
-                                        valor.PropValue = poly.Length();
+                                        // RATE stores the strip's length and is only written
+                                        // when the new polyline has no RATE yet.
+                                        valor.PropValue = polyline.Length();
                                         polyline.XProperties.AddItem(valor);
                                     }
 

@@ -43,12 +43,9 @@ namespace IxlaBex {
 						vdPolyline pFigure = selection[x] as vdPolyline;
 						if (pFigure != null) {
 							if (CLOSEDONLY) {
-								//Somente polilinhas fechadas
-								if (pFigure.Flag == VectorDraw.Professional.Constants.VdConstPlineFlag.PlFlagOPEN) {
-									//Verificar se começo e final da linha se encontram no mesmo ponto
-									if (pFigure.getStartPoint().Distance2D(pFigure.getEndPoint()) < 0.05) {
-										pFigure.Layer = pLayer;
-									}
+								//Somente polilinhas fechadas, ou abertas com começo e final no mesmo ponto
+								if (pFigure.Flag == VectorDraw.Professional.Constants.VdConstPlineFlag.PlFlagCLOSE || pFigure.getStartPoint().Distance2D(pFigure.getEndPoint()) < 0.05) {
+									pFigure.Layer = pLayer;
 								}
 							} else {
 								//para geometrias abertas também
@@ -108,26 +105,23 @@ namespace IxlaBex {
 				gPoint gPoint1 = gPoints1.FindClosest(point1, true);
 				if (gPoint1 == null) return;
 				int index1 = gPoints1.FindItem(gPoint1, 0.0001);
-				vdLine pLine1 = new vdLine(doc);
-				pLine1 = (pPoly1.GetSegmentAtPoint(gPoint1) as vdLine);
-				pLine1.PenColor.SystemColor = Color.Red;
+				// A picked line is filleted itself, so its end is trimmed to the arc.
+				vdLine pLine1 = pFigure1 as vdLine ?? (pPoly1.GetSegmentAtPoint(gPoint1) as vdLine);
 				//Selecionar extremidade 2:
 				gPoints gPoints2 = pFigure2.GetGripPoints();
 				gPoint gPoint2 = gPoints2.FindClosest(point2, true);
 				if (gPoint2 == null) return;
 				int index2 = gPoints2.FindItem(gPoint2, 0.0001);
-				vdLine pLine2 = new vdLine(doc);
-				pLine2 = (pPoly2.GetSegmentAtPoint(gPoint2) as vdLine);
-				pLine2.PenColor.SystemColor = Color.Red;
-				// The fillet is taken to be the entity added last, and it is moved onto the first
-				// figure's layer.
+				vdLine pLine2 = pFigure2 as vdLine ?? (pPoly2.GetSegmentAtPoint(gPoint2) as vdLine);
+				// The fillet is taken to be the entity added last, and when one was made it is
+				// moved onto the first figure's layer.
 				vdFigure lastEntity = doc.ActiveLayOut.Entities.Last;
 				Object[] objSelect1 = { pLine1, point1 };
 				Object[] objSelect2 = { pLine2, point2 };
 				// The fillet radius is fixed at 10 drawing units.
 				bool bOk = doc.CommandAction.CmdFilletRadius(objSelect1, objSelect2, 10.0d);
 				vdFigure lastEntity2 = doc.ActiveLayOut.Entities.Last;
-				lastEntity2.Layer = pFigure1.Layer;
+				if (bOk) lastEntity2.Layer = pFigure1.Layer;
 				doc.Redraw(true);
 			} catch (Exception ex) {
 				MessageBox.Show(ex.ToString(), I18n.TXT("@GOFARM_string69"), MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -79,7 +79,7 @@ namespace IxlaBex
                 // over itself.
                 if (button == oldActiveItem.ActivateButton) return;
 
-                // The outgoing drawing keeps its command script and last command, so switching
+                // The outgoing drawing keeps its coordinate system and last command, so switching
                 // back to it restores them.
                 oldActiveItem.CS = _CS;
                 oldActiveItem.LastCommand = lastButton;
@@ -317,6 +317,9 @@ namespace IxlaBex
                     _CS = newActiveDrawingItem.CS;
                     lastButton = newActiveDrawingItem.LastCommand;
                     defineLayers(false);
+                    // As on a tab click, the drawing's coordinate system and classification file
+                    // are applied again.
+                    openFileSettings();
 
 
                     newActiveDrawingItem.ActivateButton.ForeColor = globalBackColor;

@@ -34,8 +34,8 @@ namespace IxlaBex
                 if (activeVdControl.FrameControl.CommandLine.UserText.Text.Replace(" ", "") == "")
                 {
                     // lastButton holds the number of the tool last launched. The numbers here must
-                    // match the ones the tool handlers store. Gaps at 82, 90 and 107 have no tool,
-                    // and like any other unknown value they fall to default.
+                    // match the ones the tool handlers store. Gaps at 82 and 90 have no tool, and
+                    // like any other unknown value they fall to default.
                     switch (lastButton)
                     {
                         case 1: copyClipStripButton_Click(doc, e); break;
@@ -145,7 +145,8 @@ namespace IxlaBex
                         case 103: exportAttributes_Click(doc, e); break;
                         case 104: insertRate_Click(doc, e); break;
                         case 105: toRate_Click(doc, e); break;
-                        case 106: animation_ClickAsync(doc, e); break;                        
+                        case 106: animation_ClickAsync(doc, e); break;
+                        case 107: fillet_Click(doc, e); break;
                         case 108: CvgAsPt_Click(doc, e); break;
                         case 109: PreProcessaImagens(doc, e); break;
                         case 110: eixos_coverages_Click(doc, e); break;
@@ -285,6 +286,7 @@ namespace IxlaBex
                         case "EX": extendStripButton_Click(doc, e); break;
                         case "BREAK":
                         case "BR": breakStripButton_Click(doc, e); break;
+                        case "FILLET": fillet_Click(doc, e); break;
                         case "LAYOUT":
                         case "LAY": layoutStripButton_Click(doc, e); break;
                         case "POINTSTYLED":

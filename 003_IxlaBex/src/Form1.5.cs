@@ -242,16 +242,15 @@ namespace IxlaBex
             layAuthorized = criaLayer(LAY_AUTHORIZED, false, RGB_AUTHORIZED);
         }
         /// <summary>
-        /// Each line of the coordinate-system file starts with a numeric ID. The match is a plain
-        /// prefix test, so asking for 3198 would also match a line for 31982; the first matching
-        /// line in file order wins.
+        /// Each line of the coordinate-system file starts with a numeric ID followed by ';'. The
+        /// ID is matched together with its ';', so asking for 3198 does not match a line for 31982.
         /// </summary>
         internal string FindCSInFile(int CS_ID)
         {
             string[] csFile = System.IO.File.ReadAllLines(CSFILE);
             foreach (string line in csFile)
             {
-                if (line.StartsWith(CS_ID.ToString()))
+                if (line.StartsWith(CS_ID + ";"))
                     return line;
             }
             // When no line matches, this fixed entry is returned, in the same "ID;name" form as
@@ -260,9 +259,8 @@ namespace IxlaBex
         }
 
         /// <summary>
-        /// A new dictionary replaces the stored one, so any other key already saved, such as
-        /// AGE_NRO, is lost when the coordinate system is saved; save the coordinate system before
-        /// the reference value.
+        /// Like SaveNROInUserTable, this reuses the existing dictionary, so other keys already
+        /// saved, such as AGE_NRO, are kept.
         /// </summary>
         void SaveCSInUserTable(int CS)
         {
@@ -271,7 +269,9 @@ namespace IxlaBex
             vdObjectArray objArray = new vdObjectArray();
             objArray.AddItem(CS);
 
-            vdXProperties XMLDict = new vdXProperties();
+            vdXProperties XMLDict = drw.UserTables["Dwg"]["properties"]["NamedDictionary"] as vdXProperties ?? new vdXProperties();
+            if (XMLDict.FindName("AGE_CS") != null)
+                XMLDict.RemoveItem(XMLDict.FindName("AGE_CS"));
             XMLDict.Add("AGE_CS", objArray);
             drw.UserTables["Dwg"]["properties"]["NamedDictionary"] = XMLDict;
         }
@@ -283,8 +283,7 @@ namespace IxlaBex
             vdObjectArray objArray = new vdObjectArray();
             objArray.AddItem(NRO);
 
-            // Unlike SaveCSInUserTable, this reuses the existing dictionary so the stored
-            // coordinate system survives.
+            // The existing dictionary is reused so the stored coordinate system survives.
             vdXProperties XMLDict = drw.UserTables["Dwg"]["properties"]["NamedDictionary"] as vdXProperties;
             if (XMLDict == null)
             {

@@ -63,10 +63,10 @@ namespace AGE
             return (-1, 0, 0, new LLC(), new LLC(), new LC());
         }
 
-        // Headland transition: the rings as given, as [x, y] lists.
+        // Headland transition: the rings as given, as [x, y, z] lists (z = 0).
         public static List<List<List<double>>> AGE_HEADLAND_TRANSITION(LLC rings, LC line)
         {
-            return rings.Select(r => r.Select(c => new List<double> { c.X, c.Y }).ToList()).ToList();
+            return rings.Select(r => r.Select(c => new List<double> { c.X, c.Y, 0 }).ToList()).ToList();
         }
 
         // Elevation download: no points.

@@ -252,13 +252,13 @@ namespace AGE
         }
 
         // CAR (rural registry) KML: one polygon per coordinate list, named by its folder, in the
-        // drawing's coordinate system; layers = the distinct names.
+        // drawing's coordinate system (vertices x, y, z = 0); layers = the distinct names.
         public static (List<CAR_POLYGONS> polyCAR, List<string> layers) AE_READ_CAR(string file)
         {
             var car = Kml(file, int.Parse(COORDINATES.AE_EPSG_CODE)).Select(k => new CAR_POLYGONS
             {
                 NAME = k.name,
-                LCOORDS = new List<List<List<double>>> { k.c.Select(c => new List<double> { c.X, c.Y }).ToList() }
+                LCOORDS = new List<List<List<double>>> { k.c.Select(c => new List<double> { c.X, c.Y, 0 }).ToList() }
             }).ToList();
             return (car, car.Select(c => c.NAME).Distinct().ToList());
         }

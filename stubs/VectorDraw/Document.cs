@@ -506,7 +506,8 @@ namespace VectorDraw.Professional.vdObjects
             Content other;
             try { other = Read(File.ReadAllText(fileName)); }
             catch (Exception e) when (e is IOException || e is JsonException || e is UnauthorizedAccessException || e is ArgumentException) { return null; }
-            vdBlock b = Blocks.Add(Path.GetFileNameWithoutExtension(fileName));
+            // The block is named after the file, without the folders of a Windows path either.
+            vdBlock b = Blocks.Add(Path.GetFileNameWithoutExtension(fileName.Replace('\\', '/')));
             foreach (vdFigure f in other.Model.Entities.Where(f => !f.Deleted)) b.Entities.Add(Import(f));
             return b;
         }
