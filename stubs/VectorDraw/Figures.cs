@@ -112,6 +112,7 @@ namespace VectorDraw.Professional.vdPrimaries
     {
         public vdLayer(vdDocument document, string name) { SetUnRegisterDocument(document); Name = name; }
         public string Name { get; set; }
+        public override string ToString() { return Name; }
         public vdColor PenColor { get; set; } = new vdColor { ByLayer = false };
         public VdConstLineWeight LineWeight { get; set; }
         public bool Frozen { get; set; }
