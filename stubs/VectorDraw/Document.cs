@@ -474,7 +474,7 @@ namespace VectorDraw.Professional.vdObjects
         public bool SaveAs(string fileName, VdConstFileVer version)
         {
             if (string.IsNullOrEmpty(fileName))
-                using (SaveFileDialog d = new SaveFileDialog { FileName = Path.GetFileName(FileName), Filter = Filter })
+                using (SaveFileDialog d = new SaveFileDialog { FileName = Path.GetFileName(FileName), Filter = Filter, InitialDirectory = Directory.GetCurrentDirectory() })
                 {
                     if (d.ShowDialog() != DialogResult.OK) return false;
                     fileName = d.FileName;
@@ -484,10 +484,11 @@ namespace VectorDraw.Professional.vdObjects
             return true;
         }
 
+        // The dialogs open in the working folder (Mono's default folder may not exist).
         // flags and default name are not used; with multiSelect 1 the answer is a string[], else a string.
         public object GetOpenFileNameDlg(int flags, string defaultName, int multiSelect)
         {
-            using (OpenFileDialog d = new OpenFileDialog { Filter = Filter, Multiselect = multiSelect == 1 })
+            using (OpenFileDialog d = new OpenFileDialog { Filter = Filter, Multiselect = multiSelect == 1, InitialDirectory = Directory.GetCurrentDirectory() })
                 return d.ShowDialog() != DialogResult.OK ? null : multiSelect == 1 ? (object)d.FileNames : d.FileName;
         }
 
