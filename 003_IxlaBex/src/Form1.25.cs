@@ -382,7 +382,7 @@ namespace IxlaBex
                 // Viewports are only created in a paper layout, never in the Model layout.
                 if (this.doc.ActiveLayOut.Name == "Model")
                 {
-                    MessageBox.Show(I18n.TXT("GOFARM_string83"), I18n.TXT("@GOFARM_string68"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    MessageBox.Show(I18n.TXT("@GOFARM_string83"), I18n.TXT("@GOFARM_string68"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
                 }
                 doc.Prompt(I18n.TXT("@GOFARM_string84"));

@@ -695,7 +695,7 @@ namespace IxlaBex
             {
                 // Any start-up failure is shown as the full exception text, and the form stays
                 // open.
-                MessageBox.Show(q.ToString(), I18n.TXT("GOFARM_string69"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(q.ToString(), I18n.TXT("@GOFARM_string69"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
     }
