@@ -21,6 +21,7 @@ case "${1:-import}" in
     mkdir -p 'C:\Teltano\AGROCAD'
     cp "../$bin/AGK_Translation_Loader.dll" 'C:\Teltano\AGENGINE\DLLs\AGK-Translation-Loader.dll'
     cp ../001_AGInterfaces/CONFIG/COORDINATE_SYSTEMS.txt 'C:\Teltano\AGENGINE\CONFIG\COORDINATE_SYSTEMS.txt'
+    cp ../003_IxlaBex/CONFIG/PALETTES/arco-íris.txt 'c:\teltano\agengine\config\palettes\arco-íris.txt'
     cp ../003_IxlaBex/DWG/area_de_talhao.dwg 'C:\Teltano\AgroCAD\DWG\area_de_talhao.dwg'
     for f in LOGIN.png LOGOUT.png MENU/maximize-white-32-48.png MENU/window-restore-white-32-48.png; do
       cp "../003_IxlaBex/IMAGES/$f" "C:\\Teltano\\AgEngine\\IMAGES\\${f//\//\\}"

@@ -126,19 +126,24 @@ namespace Tests
         }
 
         [Fact]
-        public void SaveAsSaveNewAndOpen_KeepTheDrawingInItsFile()
+        public void SaveSaveAsNewAndOpen_KeepTheDrawingInItsFile()
         {
-            string file = TempFile(".dwg");
+            string file = TempFile(".dwg"), other = TempFile(".dwg");
             using (var w = new EditorWindow())
-            using (var windows = new Windows(File(file), File(file)))
+            using (var windows = new Windows(File(file), File(other), File(other)))
             {
+                // The first save of a new drawing asks for its file; the CLA file follows it.
                 Square(w, 0, 0, 100);
-                w.Type("SAVEAS");
+                w.Type("QSAVE");
                 Assert.Equal(file, w.Doc.FileName);
                 Assert.Equal(Path.GetFileNameWithoutExtension(file), Tab(w, 0, "ActivateButton").Text);
+                Assert.Equal(Path.ChangeExtension(file, ".AGM"), AGE.AGENGINE.AGE_CLA_FILENAME);
 
                 w.Type("LINE", "0,200", "100,200", "");
-                w.Type("QSAVE");
+                w.Type("SAVEAS");
+                Assert.Equal(other, w.Doc.FileName);
+                w.Type("LINE", "0,300", "100,300", "");
+                w.Type("SAVE");
                 Assert.False(w.Doc.IsModified);
 
                 w.Type("NEW");
@@ -148,10 +153,11 @@ namespace Tests
                 w.Type("OPEN");
                 Assert.True(windows.Done);
                 Assert.Equal(3, w.Get<System.Collections.IList>("drawingControlItems").Count);
-                Assert.Equal(file, w.Doc.FileName);
+                Assert.Equal(other, w.Doc.FileName);
                 Assert.Single(Live<vdPolyline>(w));
-                Assert.Single(Live<vdLine>(w));
+                Assert.Equal(2, Live<vdLine>(w).Count);
             }
+            System.IO.File.Delete(other);
             System.IO.File.Delete(file);
         }
     }

@@ -211,6 +211,8 @@ namespace IxlaBex
                 }
 
                 doc.CommandAction.Prompt(I18n.TXT("@GOFARM_string23"));
+                // The CLA file follows the saved drawing, as when it is opened.
+                if (updateCLA_FILENAME) agEngine.AGE_CLA_FILENAME = Path.ChangeExtension(doc.FileName, ".AGM");
                 // The tab caption follows the saved file name without its extension. For example,
                 // C:\farm\north.dwg gives "north".
                 controlItem.ActivateButton.Text = Path.GetFileNameWithoutExtension(doc.FileName);
