@@ -69,7 +69,7 @@ namespace Tests
             Assert.Empty(w.Doc.ActionUtility.Answers);
         }
 
-        private static vdPolyline Poly(EditorWindow w, string layer, bool closed, params double[] xy)
+        internal static vdPolyline Poly(EditorWindow w, string layer, bool closed, params double[] xy)
         {
             gPoints points = new gPoints();
             for (int i = 0; i < xy.Length; i += 2) points.Add(new gPoint(xy[i], xy[i + 1]));

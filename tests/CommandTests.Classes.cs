@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using AGInterfaces.Models;
 using IxlaBex;
 using Newtonsoft.Json;
-using VectorDraw.Geometry;
-using VectorDraw.Professional.Constants;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdPrimaries;
 using Xunit;
@@ -16,16 +14,6 @@ namespace Tests
     // Field classification, layer and area/statistics table commands.
     public partial class CommandTests
     {
-        private static vdPolyline FieldPoly(EditorWindow w, string layer, bool closed, params double[] xy)
-        {
-            gPoints points = new gPoints();
-            for (int i = 0; i < xy.Length; i += 2) points.Add(new gPoint(xy[i], xy[i + 1]));
-            vdPolyline p = new vdPolyline(w.Doc, points) { Flag = closed ? VdConstPlineFlag.PlFlagCLOSE : VdConstPlineFlag.PlFlagOPEN };
-            p.Layer = w.Doc.Layers.FindName(layer);
-            w.Doc.ActiveLayOut.Entities.AddItem(p);
-            return p;
-        }
-
         // The texts of each table (block insert) a command inserted, one string per table.
         private static List<string> TableText(EditorWindow w, string command)
         {
@@ -49,9 +37,9 @@ namespace Tests
             }))
             {
                 // 1 ha and 2 ha fields, with a 0.25 ha hole in the first.
-                vdPolyline small = FieldPoly(w, Form1.LAY_FIELDS, true, 0, 0, 100, 0, 100, 100, 0, 100);
-                vdPolyline large = FieldPoly(w, Form1.LAY_FIELDS, true, 200, 0, 400, 0, 400, 100, 200, 100);
-                FieldPoly(w, Form1.LAY_FIELD_POLYGONS, true, 25, 25, 75, 25, 75, 75, 25, 75);
+                vdPolyline small = AgronomyTests.Poly(w, Form1.LAY_FIELDS, true, 0, 0, 100, 0, 100, 100, 0, 100);
+                vdPolyline large = AgronomyTests.Poly(w, Form1.LAY_FIELDS, true, 200, 0, 400, 0, 400, 100, 200, 100);
+                AgronomyTests.Poly(w, Form1.LAY_FIELD_POLYGONS, true, 25, 25, 75, 25, 75, 75, 25, 75);
 
                 w.Type("GONUM", small, large, "");
                 Assert.Equal(new[] { "5 1.00 ha 1 at 50,50", "6 2.00 ha 2 at 300,50" }, Live<vdInsert>(w).Where(i => i.Block.Name == "area_de_talhao")
@@ -76,10 +64,10 @@ namespace Tests
             using (var w = new EditorWindow())
             using (var windows = new Windows(File(file), Text("Client"), Text("Farm"), Text("F1"), Text("")))
             {
-                vdPolyline square = FieldPoly(w, "0", true, 0, 0, 100, 0, 100, 100, 0, 100);
-                vdPolyline open = FieldPoly(w, "0", false, 0, 0, 100, 50);
-                vdPolyline nearlyClosed = FieldPoly(w, "0", false, 0, 10, 50, 20, 0, 10.01);
-                vdPolyline row = FieldPoly(w, "0", false, 0, 200, 100, 200);
+                vdPolyline square = AgronomyTests.Poly(w, "0", true, 0, 0, 100, 0, 100, 100, 0, 100);
+                vdPolyline open = AgronomyTests.Poly(w, "0", false, 0, 0, 100, 50);
+                vdPolyline nearlyClosed = AgronomyTests.Poly(w, "0", false, 0, 10, 50, 20, 0, 10.01);
+                vdPolyline row = AgronomyTests.Poly(w, "0", false, 0, 200, 100, 200);
                 w.Type("POINT", "50,50");
                 w.Type("CIRCLE", "300,300", "305,300");
                 w.Type("LINE", "500,0", "600,0", "");
@@ -121,15 +109,15 @@ namespace Tests
             {
                 var selected = new List<object>
                 {
-                    FieldPoly(w, Form1.LAY_FIELDS, true, 0, 0, 100, 0, 100, 100, 0, 100),
-                    FieldPoly(w, Form1.LAY_FIELDS, true, 200, 0, 400, 0, 400, 100, 200, 100),
-                    FieldPoly(w, Form1.LAY_GUIDELINES, false, 10, 10, 90, 10),
-                    FieldPoly(w, Form1.LAY_GUIDELINES, false, 10, 40, 90, 40),
-                    FieldPoly(w, Form1.LAY_CROPLINES, false, 10, 20, 90, 20),
-                    FieldPoly(w, Form1.LAY_OPTIMIZED_GUIDELINES, false, 10, 60, 60, 60),
-                    FieldPoly(w, Form1.LAY_TERRACES, false, 10, 30, 90, 30),
-                    FieldPoly(w, Form1.LAY_TERRACES, false, 10, 50, 90, 50),
-                    FieldPoly(w, "0", false, 0, 0, 500, 0),
+                    AgronomyTests.Poly(w, Form1.LAY_FIELDS, true, 0, 0, 100, 0, 100, 100, 0, 100),
+                    AgronomyTests.Poly(w, Form1.LAY_FIELDS, true, 200, 0, 400, 0, 400, 100, 200, 100),
+                    AgronomyTests.Poly(w, Form1.LAY_GUIDELINES, false, 10, 10, 90, 10),
+                    AgronomyTests.Poly(w, Form1.LAY_GUIDELINES, false, 10, 40, 90, 40),
+                    AgronomyTests.Poly(w, Form1.LAY_CROPLINES, false, 10, 20, 90, 20),
+                    AgronomyTests.Poly(w, Form1.LAY_OPTIMIZED_GUIDELINES, false, 10, 60, 60, 60),
+                    AgronomyTests.Poly(w, Form1.LAY_TERRACES, false, 10, 30, 90, 30),
+                    AgronomyTests.Poly(w, Form1.LAY_TERRACES, false, 10, 50, 90, 50),
+                    AgronomyTests.Poly(w, "0", false, 0, 0, 500, 0),
                 };
                 // A guideline in this pen colour is also a point row.
                 ((vdPolyline)selected[3]).PenColor.SystemColor = Color.FromArgb(255, 127, 63, 79);
