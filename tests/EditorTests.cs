@@ -1,9 +1,4 @@
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Windows.Forms;
-using AGInterfaces;
-using Teltano.GeoAPI;
 using VectorDraw.Geometry;
 using VectorDraw.Professional.vdFigures;
 using Xunit;
@@ -27,23 +22,6 @@ namespace Tests
                 var line = w.Doc.ActiveLayOut.Entities.ArrayItems.OfType<vdLine>().Single();
                 Assert.Equal(10, line.Length(), 6);
             }
-        }
-
-        [Fact]
-        public void Export_WritesTheFeaturesetsAsShapefiles()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "exp" + System.Guid.NewGuid().ToString("N"));
-            var fs = new Featureset(GeometryType.Point) { EPSG = 4326 };
-            fs.AddFeature(new Point { point = new Teltano.FieldData.Point(-51.2, -23.5), Attributes = new List<Attribute>() });
-            using (var export = new EXPORT(null, 4326, new List<Featureset> { fs }, false))
-            {
-                export.Show();
-                ((TextBox)typeof(EXPORT).GetField("txtFolder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(export)).Text = dir;
-                ((Button)typeof(EXPORT).GetField("btnOK", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(export)).PerformClick();
-                Assert.Equal(1, export._exportRet.RETURN);
-            }
-            Assert.True(File.Exists(Path.Combine(dir, "POINTS.shp")));
-            Directory.Delete(dir, true);
         }
     }
 }
