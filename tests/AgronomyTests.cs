@@ -190,6 +190,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Divide_AreaMode_CutsThePartOfTheAreaAsked()
+        {
+            using (var w = new EditorWindow())
+            using (var d = new AgeForms())
+            {
+                AGE.AGENGINE._dvcRet = new AGE.DVC_RET { AREALVO = 1 };
+                vdPolyline field = Field(w);
+                Type(w, d, "GODVC", new[] { "OK" }, field, Poly(w, Form1.LAY_GUIDELINES, false, -10, 0, -10, 200));
+                // 1 ha of the 200 m wide field on its layer, found in steps of 0.1 m.
+                Assert.InRange(Area(On<vdPolyline>(w, Form1.LAY_FIELDS).First(p => p != field)), 10000, 10000 + 200 * 0.1 + 1e-6);
+            }
+        }
+
+        [Fact]
         public void ColourStrip_CarriesItsOwnLengthAsRate()
         {
             using (var w = new EditorWindow())

@@ -53,6 +53,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Jacto_FixPath_ReadsASelfCrossingFieldAsItsPolygons()
+        {
+            using (var w = new ImportWindow())
+            {
+                Directory.CreateDirectory(Path.Combine(w.Dir, "in"));
+                var bowTie = new Featureset(GeometryType.Polygon) { EPSG = 4326 };
+                bowTie.AddFeature(new Polygon { OuterRing = new List<FPoint> { new FPoint(-51.2, -23.5), new FPoint(-51.19, -23.49), new FPoint(-51.19, -23.5), new FPoint(-51.2, -23.49), new FPoint(-51.2, -23.5) } });
+                Teltano.Shapefile.Writer.SaveAsSHP(bowTie, Path.Combine(w.Dir, "in", "field.shp"), 4326);
+                var tree = w.Open("JACTO", Path.Combine(w.Dir, "in"));
+                ImportWindow.Authorize();
+                tree.Nodes[0].Nodes[0].Checked = true;
+                w.Click("btnOK");
+
+                var field = (MultiPolygon)w.Form._importRet.Featuresets.Single().Features.Single();
+                Assert.Equal(2, field.Polygons.Count);
+            }
+        }
+
+        [Fact]
         public void WrongInputs_GiveTheCodesMessages()
         {
             using (var w = new ImportWindow())

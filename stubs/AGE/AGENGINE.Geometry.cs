@@ -535,7 +535,7 @@ namespace AGE
         }
 
         // Parts of the polygon left and right of a line parallel to the direction line through p;
-        // part1 is the side of the direction line.
+        // part1 is the side of the direction line, subArea its area in hectares.
         public static (LC part1, LC part2, double subArea) AGK_SUBAREA(LC boundary, LC direction, C p)
         {
             var poly = Pg(boundary);
@@ -545,7 +545,7 @@ namespace AGE
             var right = poly.Difference(left);
             bool dirLeft = Math.Cos(ang) * (m.Y - p.Y) - Math.Sin(ang) * (m.X - p.X) > 0;
             var part1 = dirLeft ? left : right;
-            return (Big(part1), Big(dirLeft ? right : left), part1.Area);
+            return (Big(part1), Big(dirLeft ? right : left), part1.Area / 10000);
         }
 
         // (start of the direction line, angle across it towards the field, distance to the field).
@@ -668,10 +668,11 @@ namespace AGE
                     for (int i = 0; i < 3; i++)
                     {
                         CoordinateZ p = v[i], q = v[(i + 1) % 3];
-                        double zp = p.Z == L ? L + 1e-9 : p.Z, zq = q.Z == L ? L + 1e-9 : q.Z;
-                        if ((zp - L) * (zq - L) < 0) cut.Add(Lerp(p, q, (L - zp) / (zq - zp)));
+                        if (p.Z < L) (p, q) = (q, p);
+                        if (q.Z < L && p.Z >= L) cut.Add(Lerp(p, q, (L - p.Z) / (q.Z - p.Z)));
                     }
-                    if (cut.Count != 2) continue;
+                    // A level through the triangle's top vertex only touches it.
+                    if (cut.Count != 2 || cut[0].Equals2D(cut[1])) continue;
                     if (!segs.ContainsKey(k)) segs[k] = new List<Geometry>();
                     segs[k].Add(Ls(cut));
                 }

@@ -41,6 +41,8 @@ namespace Teltano.GeoJson
                 foreach (var part in parts.Where(p => !p.IsEmpty))
                 {
                     var f = new NetTopologySuite.Features.Feature(part, nf.Attributes ?? new AttributesTable()).To_Teltano_Feature();
+                    // Whole numbers come as Int64; the callers read numbers as double.
+                    f.Attributes = f.Attributes.Select(a => a.Value is long n ? new Teltano.GeoAPI.Attribute(a.Name, (double)n) : a).ToList();
                     var gt = f is Teltano.GeoAPI.Point ? GeometryType.Point : f is Line ? GeometryType.Line
                         : f is Teltano.GeoAPI.Polygon ? GeometryType.Polygon : f is Teltano.GeoAPI.MultiPolygon ? GeometryType.MultiPolygon : GeometryType.Unknown;
                     if (gt == GeometryType.Unknown) continue;

@@ -80,9 +80,14 @@ namespace Teltano.Shapefile
             var shapeType = NetTopologySuite.IO.Esri.Shapefile.GetShapeType(file).ToString();
             var options = new ShapefileReaderOptions { GeometryBuilderMode = fix ? GeometryBuilderMode.FixInvalidShapes : GeometryBuilderMode.IgnoreInvalidShapes };
             var feats = new List<GFeature>();
+            var asRead = fix ? NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(file, new ShapefileReaderOptions { GeometryBuilderMode = GeometryBuilderMode.IgnoreInvalidShapes }).ToArray() : null;
+            int n = 0;
             foreach (var nf in NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(file, options))
             {
                 var g = nf.Geometry;
+                // Rings that give no polygon in ring order (a self-crossing ring) are fixed as read.
+                if (fix && g != null && g.IsEmpty) g = asRead[n].Geometry;
+                n++;
                 if (g == null || g.IsEmpty) continue;
                 if (fix && !g.IsValid) g = GeometryFixer.Fix(g);
                 var list = new List<Attribute>();
