@@ -198,8 +198,13 @@ namespace Tests
                 AGE.AGENGINE._dvcRet = new AGE.DVC_RET { AREALVO = 1 };
                 vdPolyline field = Field(w);
                 Type(w, d, "GODVC", new[] { "OK" }, field, Poly(w, Form1.LAY_GUIDELINES, false, -10, 0, -10, 200));
-                // 1 ha of the 200 m wide field on its layer, found in steps of 0.1 m.
-                Assert.InRange(Area(On<vdPolyline>(w, Form1.LAY_FIELDS).First(p => p != field)), 10000, 10000 + 200 * 0.1 + 1e-6);
+                // The 4 ha field divided on its layer into parts of 1 ha, each found in steps of
+                // 0.1 m and cut from the piece the last one left, the last part the remainder, so
+                // that together they fill it.
+                List<double> parts = On<vdPolyline>(w, Form1.LAY_FIELDS).Where(p => p != field && p.VertexList.Count > 0).Select(Area).ToList();
+                Assert.Equal(4, parts.Count);
+                Assert.All(parts.Take(3), a => Assert.InRange(a, 10000 - 1e-6, 10000 + 200 * 0.1 + 1e-6));
+                Assert.Equal(40000, parts.Sum(), 6);
             }
         }
 

@@ -538,8 +538,12 @@ namespace AGE
         // part1 is the side of the direction line, subArea its area in hectares.
         public static (LC part1, LC part2, double subArea) AGK_SUBAREA(LC boundary, LC direction, C p)
         {
-            var poly = Pg(boundary);
-            C d0 = direction[0], d1 = direction[direction.Count - 1], m = Lerp(d0, d1, 0.5);
+            // A closed direction is the piece left by the last cut: the piece is divided, parallel
+            // to that cut, which is its edge farthest inside the boundary.
+            bool piece = IsRing(direction);
+            var poly = Pg(piece ? direction : boundary);
+            int e = piece ? Enumerable.Range(0, direction.Count - 1).OrderByDescending(i => Ls(boundary).Distance(Pt(Lerp(direction[i], direction[i + 1], 0.5)))).First() : 0;
+            C d0 = direction[e], d1 = direction[piece ? e + 1 : direction.Count - 1], m = Lerp(d0, d1, 0.5);
             double ang = Ang(d0, d1);
             var left = Left(poly, p, ang);
             var right = poly.Difference(left);
