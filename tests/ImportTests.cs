@@ -28,6 +28,8 @@ namespace Tests
         {
             using (var w = new ImportWindow())
             {
+                // Expanding before any folder is listed leaves the empty tree as it is.
+                w.Click("btnExpandFields");
                 Directory.CreateDirectory(Path.Combine(w.Dir, "in"));
                 WriteTrack(Path.Combine(w.Dir, "in", "track.shp"), 10);
                 var tree = w.Open("SHP", Path.Combine(w.Dir, "in"));

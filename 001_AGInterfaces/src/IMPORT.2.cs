@@ -42,8 +42,9 @@ namespace AGInterfaces
                 
                 tree.EndUpdate();
 
-                // The view scrolls back to the first root node, which must exist when this runs.
-                tree.Nodes[0].EnsureVisible();
+                // The view scrolls back to the first root node when there is one.
+                if (tree.Nodes.Count > 0)
+                    tree.Nodes[0].EnsureVisible();
             }
         }
 
