@@ -181,6 +181,7 @@ namespace AGInterfaces
                         // boundary and skipped.
                         var p1 = ((Trimble.Ag.FarmModel.Spatial.Polygon)mark.Geometry)[0][0];
                         var found = false;
+                        if (field.Boundary != null)
                         foreach (var bnd in field.Boundary)
                         {
                             var p2 = bnd[0][0];
