@@ -266,7 +266,7 @@ namespace AGInterfaces.Models
                                                 );
                                     }
                                 }
-                                else if (op1.LOGS.Find(x => x.Id.ReferenceId == loggedData.Id.ReferenceId) == null)
+                                else if (op1.LOGS.Find(x => x.Id.ReferenceId == loggedData.Id.ReferenceId) != null)
                                 {
                                     op1.LOPDATAS.Add(op);
                                 }
