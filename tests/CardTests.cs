@@ -109,7 +109,8 @@ namespace Tests
                 Directory.CreateDirectory(folder);
                 string square = Pnt(-23.50, -51.20) + Pnt(-23.50, -51.19) + Pnt(-23.49, -51.19) + Pnt(-23.49, -51.20) + Pnt(-23.50, -51.20);
                 string hole = Pnt(-23.497, -51.197) + Pnt(-23.497, -51.195) + Pnt(-23.495, -51.195) + Pnt(-23.497, -51.197);
-                // The first field's name holds a stray '<', as a display that corrupts the file writes it.
+                // The first field's name holds a stray '<', as a display that corrupts the file writes it;
+                // its first AB line lies at zero, as a display writes a line never set.
                 File.WriteAllLines(Path.Combine(folder, "TASKDATA.XML"), new[]
                 {
                     "<?xml version='1.0' encoding='UTF-8'?>",
@@ -119,7 +120,8 @@ namespace Tests
                     "<FRM A='FRM1' B='Fazenda Boa' I='CTR1'/>",
                     "<PFD A='PFD1' C='Talhao <1' D='1000' E='CTR1' F='FRM1'>",
                     "<PLN A='1' B='Borda'><LSG A='1'>" + square + "</LSG><LSG A='2'>" + hole + "</LSG></PLN>",
-                    "<GGP A='GGP1'><GPN A='GPN1' B='AB 1' C='1'><LSG A='5'>" + Pnt(-23.499, -51.199, 6) + Pnt(-23.491, -51.199, 7) + "</LSG></GPN></GGP>",
+                    "<GGP A='GGP1'><GPN A='GPN0' B='AB 1' C='1'><LSG A='5'>" + Pnt(0, 0, 6) + Pnt(0, 0, 7) + "</LSG></GPN>",
+                    "<GPN A='GPN1' B='AB 1' C='1'><LSG A='5'>" + Pnt(-23.499, -51.199, 6) + Pnt(-23.491, -51.199, 7) + "</LSG></GPN></GGP>",
                     "</PFD>",
                     "<PFD A='PFD2' C='Talhao 2' D='1000' E='CTR2'><PLN A='1'><LSG A='1'>" + square + "</LSG></PLN></PFD>",
                     "</ISO11783_TaskData>"

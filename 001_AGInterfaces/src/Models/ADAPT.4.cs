@@ -52,13 +52,13 @@ namespace AGInterfaces.Models
                     #region FIX Marco Zero
                     if (teste.A.X == 0)
                     {
-                        // A zero X or Y on point A stops the loop entirely, not just this pattern,
-                        // so the patterns after it are not read.
-                        break;
+                        // A zero X or Y on point A skips only this pattern, so the patterns after
+                        // it are still read.
+                        continue;
                     }
                     if (teste.A.Y == 0)
                     {
-                        break;
+                        continue;
                     }
                     #endregion
 
@@ -78,13 +78,13 @@ namespace AGInterfaces.Models
                     #region FIX Marco Zero
                     if (teste.Shape[0].Points?[0].X == 0)
                     {
-                        // As with the AB line, a zero first coordinate leaves the loop for all
-                        // remaining pattern ids.
-                        break;
+                        // As with the AB line, a zero first coordinate skips only this curve, and
+                        // the remaining pattern ids are still read.
+                        continue;
                     }
                     if (teste.Shape[0].Points?[0].Y == 0)
                     {
-                        break;
+                        continue;
                     }
                     #endregion
                     //caso o shape_Contains -> significa que o lineString é o número maximo de repetições do ABCURVE, logo será considerado a ultimo
