@@ -345,10 +345,8 @@ namespace AGInterfaces.Models
                             MeterValue att_elevacao = atts.Find(x => x.key == IMPORT.ELEVATION_ATT);
                             if (att_elevacao == null)
                             {
-                                // elevation.Value throws when the point has no Z value. That
-                                // exception ends the rest of the task's records through the catch
-                                // below.
-                                att_elevacao = new MeterValue() { key = IMPORT.ELEVATION_ATT, value = elevation.Value.ToString(_invariantCulture) };
+                                // A point with no Z value gets an empty elevation value.
+                                att_elevacao = new MeterValue() { key = IMPORT.ELEVATION_ATT, value = elevation.HasValue ? elevation.Value.ToString(_invariantCulture) : "" };
                                 atts.Add(att_elevacao);
                             }
 
@@ -653,12 +651,15 @@ namespace AGInterfaces.Models
 
             if (conjunto.Length > 0)
             {
-                // Only the group whose product matches operacao.PRODUTO is returned. First throws
-                // if no point carries that product, for example when attributes are off and the
-                // product names differ.
-                var valoresTemp = conjunto.First(x => x.Key == operacao.PRODUTO);
+                // Only the group whose product matches operacao.PRODUTO is returned. No featureset
+                // is built if no point carries that product, for example when the product names
+                // differ.
+                var valoresTemp = conjunto.FirstOrDefault(x => x.Key == operacao.PRODUTO);
 
-                retorno = ToFeatureset(valoresTemp.ToList(), CLIENTE, FAZENDA, TALHAO, operacao.NOME_OPERACAO, EPSG_OUT);
+                if (valoresTemp != null)
+                {
+                    retorno = ToFeatureset(valoresTemp.ToList(), CLIENTE, FAZENDA, TALHAO, operacao.NOME_OPERACAO, EPSG_OUT);
+                }
             }
 
             if (_qtPontosImportados > 0)
