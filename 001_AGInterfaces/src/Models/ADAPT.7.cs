@@ -300,12 +300,6 @@ namespace AGInterfaces.Models
 						// The width of one element is multiplied by the number of uses at the same
 						// depth. For example, a 3 m section with 12 uses at depth 2 gives 36 m.
 						impWidth = largura.Value.ConvertToUnit(metros.ToInternalUom()) * quantidade;
-						// At depth 3 the total is doubled, so 12 uses of a 3 m section there give
-						// 72 m.
-						if (depth == 3)
-						{
-							impWidth = impWidth * 2;
-						}
 						larguraEncontrada = true;
 					}
 				}
