@@ -178,7 +178,7 @@ namespace AGInterfaces.Models
                                 if (obsname == "Multi")
                                 {
                                     string label_adaptive_list = I18n.TXT("@ADAPTIVES");
-                                    int add = this.LCFTG.Where(x => x.CLIENTE_NOME == CLIENTE && x.FAZENDA_NOME == FAZENDA && x.TALHAO_NOME == TALHAO && x.OBJ_NOME == I18n.TXT("@ADAPTIVES")).Count();
+                                    int add = this.LCFTG.Where(x => x.CLIENTE_NOME == CLIENTE && x.FAZENDA_NOME == FAZENDA && x.TALHAO_NOME == TALHAO && x.OBJ_NOME == obsname && x.OBJ_ID == null).Count();
                                     if (add == 0)
                                     {
                                         CN1_OBJ toAdd = new CN1_OBJ(CLIENTE, farmCn.GrowerSUID, FAZENDA, farmCn.SUID, TALHAO, fieldCn.SUID, obsname, null, label_adaptive_list);
@@ -407,8 +407,9 @@ namespace AGInterfaces.Models
                         attributes.Add(new Teltano.GeoAPI.Attribute("SmplInt", dsa.SamplingInterval));
                         attributes.Add(new Teltano.GeoAPI.Attribute("Timestamp", dsa.Timestamp.ToLocalTime().ToString(Program._dateFormatInfo)));
                         attributes.Add(new Teltano.GeoAPI.Attribute("Width", dsa.Width));
-                        // Substring(19) throws if a WorkStatus name is shorter than 19 characters.
-                        attributes.Add(new Teltano.GeoAPI.Attribute("WorkStatus", dsa.WorkStatus.ToString().Substring(19)));
+                        // WorkStatus names of 19 characters or more lose their first 19 characters;
+                        // shorter names are written in full.
+                        attributes.Add(new Teltano.GeoAPI.Attribute("WorkStatus", dsa.WorkStatus.ToString().Length >= 19 ? dsa.WorkStatus.ToString().Substring(19) : dsa.WorkStatus.ToString()));
 
                         // -9999 marks "not seen in this sample"; the Yield step below runs only
                         // when both values were replaced.
