@@ -50,9 +50,9 @@ namespace AGInterfaces.Models
             }
             else if (TIPO.Equals("w", StringComparison.OrdinalIgnoreCase))
             {
-                // The folder path is appended without quotes, so a path containing spaces reaches
-                // the helper split into several arguments.
-                args = "/w " + AGK_Translation_Loader.I18n.language + " /a " + _defaultGS3Folder;
+                // The folder path is wrapped in quotes, so a path containing spaces reaches
+                // the helper as a single argument.
+                args = "/w " + AGK_Translation_Loader.I18n.language + " /a \"" + _defaultGS3Folder + "\"";
             }
             else { return -1; }
 
