@@ -180,14 +180,14 @@ namespace AGInterfaces.Models
                     {
                         string file = string.Empty;
                         // TRIMBLE multipolygons are named by the prefix alone. With an empty
-                        // prefix the file is just ".shp".
+                        // prefix the file is named "Multipolygon.shp".
                         if (selectedBrand != Brands.Name.TRIMBLE)
                         {
                             file = Path.Combine(selectedFolder, filePath, $"{sub}Multipolygon.shp");
                         }
                         else
                         {
-                           file = Path.Combine(selectedFolder, filePath, $"{sub}.shp");
+                           file = Path.Combine(selectedFolder, filePath, string.IsNullOrEmpty(sub) ? "Multipolygon.shp" : $"{sub}.shp");
                         }
                         // Multipolygons go through the NTS writer, which is not given EPSG_OUT.
                         res = Writer.SaveAsSHP_NTS(fBoundary, file);
