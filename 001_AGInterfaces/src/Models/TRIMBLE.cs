@@ -613,7 +613,7 @@ namespace AGInterfaces.Models
       fs.EPSG = EPSG_OUT;
 
       bool foiCriado = false;
-      TASK tasks = (TASK)item;
+      TASK tasks = item as TASK ?? new TASK((Trimble.Ag.FarmModel.Task)item);
 
       Trimble.Ag.FarmModel.Task TASK = tasks.TAREFA;
       int COUNTER = 0;
