@@ -29,9 +29,8 @@ namespace AGInterfaces.OAuth2
 
             if (!string.IsNullOrEmpty(apiCredentials?.AccessToken))
             {
-                // The header takes the token from the static _apiCredentials, not from the
-                // argument. The two match only when the caller passes _apiCredentials.
-                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ApiCredentials._apiCredentials.AccessToken);
+                // The header takes the token from the argument.
+                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", apiCredentials.AccessToken);
             }
 
             client = new RestClient(baseUrl);
