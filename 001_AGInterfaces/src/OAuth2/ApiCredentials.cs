@@ -211,7 +211,10 @@ namespace AGInterfaces.OAuth2
                             token.RefreshToken = tokenRefresh.RefreshToken;
                         }
                         token.Expiration = tokenRefresh.Expiration;
-                        token.IdToken = tokenRefresh.IdToken;
+                        if (tokenRefresh.IdToken != null)
+                        {
+                            token.IdToken = tokenRefresh.IdToken;
+                        }
 
                         saveOauth = true;
                         // Drops the old bearer authenticator so that CheckToken installs one with
