@@ -38,7 +38,7 @@ namespace AGInterfaces
                 }
                 else
                 {
-                    var parentDir = new DirectoryInfo(lastFolder).Parent.FullName;
+                    var parentDir = new DirectoryInfo(lastFolder).Parent?.FullName;
                     if (Directory.Exists(parentDir))
                     {
                         AFolder = parentDir;
