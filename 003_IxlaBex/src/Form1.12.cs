@@ -332,7 +332,7 @@ namespace IxlaBex
                                 Coordinate auxPoint1 = returnedPoints.Item1;
                                 Coordinate auxPoint2 = returnedPoints.Item2;
                                 selPoint = new gPoint(auxPoint2.X, auxPoint2.Y, 0);
-                                (List<Coordinate>, Boolean) retLimpo2 = AGE.AGENGINE.AGE_COVER(firstLineStr, new Coordinate() { X = selPoint.x, Y = selPoint.y }, SPCCROP, SPC, true);
+                                (List<Coordinate>, Boolean) retLimpo2 = AGE.AGENGINE.AGE_COVER(firstLineStr, new Coordinate() { X = selPoint.x, Y = selPoint.y }, SPC, SPCCROP, RECUAR);
                                 transf = retLimpo2.Item1;
                                 reverse = retLimpo2.Item2;
                                 if (transf.Count == 0)
