@@ -328,11 +328,12 @@ namespace IxlaBex
               {
                 // The temporary file is removed and the in-memory state restored even if the
                 // export throws.
-                if (File.Exists(AGENGINE.AGE_CLA_FILENAME))
+                if (AGENGINE.AGE_CLA_FILENAME != bkp_file && File.Exists(AGENGINE.AGE_CLA_FILENAME))
                   File.Delete(AGENGINE.AGE_CLA_FILENAME);
 
                 AGENGINE.AGE_CLA_FILENAME = bkp_file;
-                AGENGINE._CLA_DATA.APObjects = BKP_APObjects;
+                if (AGENGINE._CLA_DATA.APObjects == New_APObjects)
+                  AGENGINE._CLA_DATA.APObjects = BKP_APObjects;
               }
             }
             else if (response == DialogResult.No)
