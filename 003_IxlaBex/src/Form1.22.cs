@@ -149,6 +149,10 @@ namespace IxlaBex {
                                 {
                                     l.Add(new NTS.Geometries.Coordinate(pl.VertexList[j].x, pl.VertexList[j].y));
                                 }
+                                if (pl.Flag == VdConstPlineFlag.PlFlagCLOSE && l.Count > 1)
+                                {
+                                    l.Add(l[0]);
+                                }
                                 // Polylines with fewer than two vertices are dropped, because a
                                 // line needs two points.
                                 if (l.Count > 1)
@@ -171,6 +175,10 @@ namespace IxlaBex {
                                 for (int j = 0; j < pl.VertexList.Count; j++)
                                 {
                                     l.Add(new NTS.Geometries.Coordinate(pl.VertexList[j].x, pl.VertexList[j].y));
+                                }
+                                if (pl.Flag == VdConstPlineFlag.PlFlagCLOSE && l.Count > 1)
+                                {
+                                    l.Add(l[0]);
                                 }
                                 if (l.Count > 1)
                                 {
