@@ -114,7 +114,7 @@
                         figSimpl.PenColor = pLine.PenColor;
                         // The classification record is copied before the source may be marked
                         // deleted, because the lookup goes by the source handle.
-                        setObjectClassification(pLine, figSimpl, true);
+                        setObjectClassification(pLine, figSimpl, false);
 
 						// Deleted only marks the figure; the original stays in the document unless
 						// KEEP asks to remove it, in which case only polylines that produced a
