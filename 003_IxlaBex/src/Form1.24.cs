@@ -227,6 +227,7 @@ namespace IxlaBex
 
                             var apObject = new APObject();
                             apObject.Code = polyline.Handle.ToString();
+                            apObject.GroupNr = groupNr;
                             apObject.Client = client;
                             apObject.Farm = farm;
                             apObject.Field = field;
@@ -268,6 +269,7 @@ namespace IxlaBex
 
                             var apObject = new APObject();
                             apObject.Code = point.Handle.ToString();
+                            apObject.GroupNr = groupNr;
                             apObject.Client = client;
                             apObject.Farm = farm;
                             apObject.Field = field;
