@@ -590,9 +590,10 @@ namespace IxlaBex
                         foreach (Vertex v in poly.VertexList)
                             pts.Add(v.AsgPoint());
 
-                        // The click must land within 1e-05 of a vertex; end vertices are rejected
+                        // The vertex nearest the click is used; end vertices are rejected
                         // because a bulge needs a neighbour on each side.
-                        int i = pts.FindItem(pt2, 1e-05);
+                        var nearVertex = pts.FindClosest(pt2, true);
+                        int i = nearVertex == null ? -1 : pts.FindItem(nearVertex, 1e-05);
 
                         if (i == -1 || i == 0 || i == pts.Count - 1)
                             break;
