@@ -471,7 +471,7 @@ namespace IxlaBex {
 							doc.ToolTipText = "";
 							if (s == StatusCode.Cancel || p == null)
 								return;
-							if (vf.GetType().ToString() == "VectorDraw.Professional.vdFigures.vdPolyline")
+							if (vf != null && vf.GetType().ToString() == "VectorDraw.Professional.vdFigures.vdPolyline")
 							{
 								vp = vf as vdPolyline;
 								if (vp != null && vp.Flag == VdConstPlineFlag.Closed)
