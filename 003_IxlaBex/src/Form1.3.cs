@@ -665,7 +665,7 @@ namespace IxlaBex
                         // The history text is cut at its last CRLF, which removes the final line.
                         // For example, "LINE\r\nUnknown Command!!!" becomes "LINE". A single space
                         // is then appended after the kept text.
-                        activeVdControl.FrameControl.CommandLine.History.Text = activeVdControl.FrameControl.CommandLine.History.Text.Substring(0, activeVdControl.FrameControl.CommandLine.History.Text.LastIndexOf("\r\n"));
+                        activeVdControl.FrameControl.CommandLine.History.Text = activeVdControl.FrameControl.CommandLine.History.Text.Substring(0, Math.Max(0, activeVdControl.FrameControl.CommandLine.History.Text.LastIndexOf("\r\n")));
                         activeVdControl.FrameControl.CommandLine.History.AppendText(" ");
                     }
                 }
