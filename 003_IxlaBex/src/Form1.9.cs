@@ -417,9 +417,9 @@ namespace IxlaBex
                         doc.Prompt(I18n.TXT("@GOFARM_string23"));
 
                         definedCoordinates.Text = _CS.Split(';')[1];
-                        // The KML is read using the EPSG code of the system already in _CS. The
-                        // code chosen in the dialog is stored only after the import, further down.
-                        int Code = Convert.ToInt32(_CS.Split(';')[0]);
+                        // The KML is read using the EPSG code chosen in the dialog. That code is
+                        // stored in _CS only after the import, further down.
+                        int Code = Convert.ToInt32(COORDINATES.AE_EPSG_CODE);
                         List<List<Coordinate>> kmlConteudoLista = AGENGINE.AE_READ_KML(kmlFile, Code);
                         // Returning here still runs the finally block, so commandEnd is always
                         // called.
