@@ -552,10 +552,9 @@ namespace IxlaBex
                             {
                                 addPolyline(c1, ppl.Layer, 0);
                             }
-                            // The source polyline is deleted only when it was split into two or
-                            // more pieces. With exactly one piece, both that copy and the original
-                            // remain.
-                            if (outn.Count > 1) ppl.Deleted = true;
+                            // The source polyline is deleted whenever the splitter returned at
+                            // least one piece, so the pieces replace it.
+                            if (outn.Count > 0) ppl.Deleted = true;
                         }
                     }
                 }
