@@ -129,13 +129,14 @@ namespace IxlaBex {
                         int counter = 0;
                         int matrixCounter = 0;
                         int[] counter135 = { 0, 2, 4, 1, 3 };
+                        HashSet<int> taken = new HashSet<int>();
 
                         for (int j = i; j < plantation.Count; j += add)
                         {
                             Direction = !Direction;
                             // PAT 1 takes rows alternately from both ends, moving inward by STEP
                             // each time. With STEP 2 and 10 rows the order is 0, 9, 2, 7, 4, 5, 6,
-                            // 3... until temp runs past the count.
+                            // 3... until temp runs past the count or repeats a row.
                             if (PAT == 1)    
                             {
                                 if (Direction)
@@ -162,9 +163,15 @@ namespace IxlaBex {
                                         // On the backward half of a snake the row index moves
                                         // forward by STEP from the last forward row while j is
                                         // held back, so each pair of iterations goes out along one
-                                        // row and back along a row STEP further on.
-                                        temp += (int)STEP;
-                                        j--;
+                                        // row and back along a row STEP further on. When that
+                                        // row would pass the last one, row j is taken instead.
+                                        if (temp + (int)STEP < plantation.Count)
+                                        {
+                                            temp += (int)STEP;
+                                            j--;
+                                        }
+                                        else
+                                            temp = j;
                                     }
                                 }
                                 else
@@ -230,6 +237,8 @@ namespace IxlaBex {
                             // Some orders (PAT 1, the snake end jump, 1-3-5) can give an index
                             // past the end, and that ends the pass instead of throwing.
                             if (temp >= plantation.Count)
+                                break;
+                            if ((PAT == 1 || SNA) && !taken.Add(temp))
                                 break;
                             vdPolyline p = plantation[temp] as vdPolyline;
                             Est = new List<Coordinate>();
