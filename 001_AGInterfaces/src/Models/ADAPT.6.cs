@@ -704,11 +704,11 @@ namespace AGInterfaces.Models
             pontosValidos = pontosValidos.MergeIdenticalPoints();
 
             var idxOpProdutos = pontosValidos.OrderBy(x => x.productId).GroupBy(x => x.productId).ToArray();
-            if (idxOpProdutos.Length != 0)
+            if (idxOpProdutos.Any(x => x.Key == operacao.PRODUTO))
             {
-                // First() throws if no group has operacao.PRODUTO as its key. Points whose product
-                // came from productList, which happens when ckbAtts is true, only match if that
-                // name equals PRODUTO.
+                // No featureset is built if no group has operacao.PRODUTO as its key. Points whose
+                // product came from productList, which happens when ckbAtts is true, only match if
+                // that name equals PRODUTO.
                 var pontos = idxOpProdutos.First(x => x.Key == operacao.PRODUTO).ToList();
 
                 if (pontos.Count > 1)
