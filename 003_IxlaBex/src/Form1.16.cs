@@ -191,7 +191,7 @@ namespace IxlaBex
                     doc.Prompt(AGK_Translation_Loader.I18n.TXT("@GOFARM_string23"));
                     doc.ToolTipText = "";
                     if (status == StatusCode.Canceled || pick == null) return;
-                    if (waste.GetType().ToString() == "VectorDraw.Professional.vdFigures.vdPolyline")
+                    if (waste != null && waste.GetType().ToString() == "VectorDraw.Professional.vdFigures.vdPolyline")
                     {
                         poly = waste as vdPolyline;
                         if (poly.Flag == VectorDraw.Professional.Constants.VdConstPlineFlag.ClosedPline)
