@@ -44,7 +44,7 @@ namespace IxlaBex
                     doc.Prompt(I18n.TXT("@GOFARM_string23"));
                     doc.ToolTipText = "";
                     if (z1 == StatusCode.NoValue || pt is null) return;
-                    if (fig.GetType().ToString() != "VectorDraw.Professional.vdFigures.vdPolyline")
+                    if (fig is null || fig.GetType().ToString() != "VectorDraw.Professional.vdFigures.vdPolyline")
                     {
                         MessageBox.Show(I18n.TXT("@GOFARM_string56"), I18n.TXT("@GOFARM_string68"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }
@@ -160,7 +160,7 @@ namespace IxlaBex
                 doc.Prompt(I18n.TXT("@GOFARM_string23"));
                 doc.ToolTipText = "";
                 if (z1 == StatusCode.NoValue || pt is null) return;
-                if (fig.GetType().ToString() == "VectorDraw.Professional.vdFigures.vdPolyline")
+                if (fig != null && fig.GetType().ToString() == "VectorDraw.Professional.vdFigures.vdPolyline")
                 {
                     pl = fig as VectorDraw.Professional.vdFigures.vdPolyline;
                     if (pl != null && pl.Flag == VectorDraw.Professional.Constants.VdConstPlineFlag.PlFlagCLOSE) isPL = true;
