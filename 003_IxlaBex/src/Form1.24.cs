@@ -457,7 +457,7 @@ namespace IxlaBex
                     doc.Prompt(I18n.TXT("@GOFARM_string23"));
                     doc.ToolTipText = "";
                     if (!(pickStatus == StatusCode.Success)) return;
-                    if (entity.GetType().ToString() == "VectorDraw.Professional.vdFigures.vdPolyline")
+                    if (entity != null && entity.GetType().ToString() == "VectorDraw.Professional.vdFigures.vdPolyline")
                     {
                         boundary = entity as Polyline;
                         // Only the close flag is tested here; a polyline whose ends merely meet is
