@@ -469,7 +469,7 @@ namespace IxlaBex
                     vdPolyline pr = addPolyline(areasClass, pg.Layer, 0);
                     pr.PenColor = pg.PenColor;
 
-                    setObjectClassification(pg, pr, true);
+                    setObjectClassification(pg, pr, false);
                     pg.Deleted = true; //apaga o desenho original
                 }
             }
