@@ -480,11 +480,10 @@ namespace IxlaBex
                 agroButton = false;
 
                 // Cuts the history back to its last line break to drop the echo of the cancelled
-                // action. If the text has lines but no "\r\n", LastIndexOf returns -1 and
-                // Substring throws.
+                // action. If the text has lines but no "\r\n", the whole text goes.
                 if (activeVdControl.FrameControl.CommandLine.History.Lines.Length > 0)
                 {
-                    activeVdControl.FrameControl.CommandLine.History.Text = activeVdControl.FrameControl.CommandLine.History.Text.Substring(0, activeVdControl.FrameControl.CommandLine.History.Text.LastIndexOf("\r\n"));
+                    activeVdControl.FrameControl.CommandLine.History.Text = activeVdControl.FrameControl.CommandLine.History.Text.Substring(0, Math.Max(0, activeVdControl.FrameControl.CommandLine.History.Text.LastIndexOf("\r\n")));
                 }
                 activeVdControl.FrameControl.CommandLine.History.AppendText(" ");
             }
