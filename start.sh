@@ -10,24 +10,24 @@ dotnet build AgroSuite.sln -nologo -v q >/dev/null
 mkdir -p run
 case "${1:-import}" in
   import)
-    bin=001_AGInterfaces/bin/Debug/net48
+    bin=AGInterfaces/bin/Debug/net48
     mkdir -p "$bin/CONFIG" "$bin/DLLs\\Plugins"
-    cp 001_AGInterfaces/CONFIG/COORDINATE_SYSTEMS.txt "$bin/CONFIG\\COORDINATE_SYSTEMS.txt"
+    cp AGInterfaces/CONFIG/COORDINATE_SYSTEMS.txt "$bin/CONFIG\\COORDINATE_SYSTEMS.txt"
     cd run && exec mono "../$bin/AGInterfaces.exe"
     ;;
   editor)
-    bin=003_IxlaBex/bin/Debug/net48
+    bin=IxlaBex/bin/Debug/net48
     cd run
     mkdir -p 'C:\Teltano\AGROCAD'
     cp "../$bin/AGK_Translation_Loader.dll" 'C:\Teltano\AGENGINE\DLLs\AGK-Translation-Loader.dll'
-    cp ../001_AGInterfaces/CONFIG/COORDINATE_SYSTEMS.txt 'C:\Teltano\AGENGINE\CONFIG\COORDINATE_SYSTEMS.txt'
-    cp ../003_IxlaBex/CONFIG/PALETTES/arco-íris.txt 'c:\teltano\agengine\config\palettes\arco-íris.txt'
+    cp ../AGInterfaces/CONFIG/COORDINATE_SYSTEMS.txt 'C:\Teltano\AGENGINE\CONFIG\COORDINATE_SYSTEMS.txt'
+    cp ../IxlaBex/CONFIG/PALETTES/arco-íris.txt 'c:\teltano\agengine\config\palettes\arco-íris.txt'
     mkdir -p 'c:\teltano\agengine\config\palettes'
-    cp ../003_IxlaBex/CONFIG/PALETTES/arco-íris.txt 'c:\teltano\agengine\config\palettes'
-    cp ../003_IxlaBex/CONFIG/helpidx_GF.xml 'c:\teltano\agengine\config\helpidx_GF.xml'
-    cp ../003_IxlaBex/DWG/area_de_talhao.dwg 'C:\Teltano\AgroCAD\DWG\area_de_talhao.dwg'
+    cp ../IxlaBex/CONFIG/PALETTES/arco-íris.txt 'c:\teltano\agengine\config\palettes'
+    cp ../IxlaBex/CONFIG/helpidx_GF.xml 'c:\teltano\agengine\config\helpidx_GF.xml'
+    cp ../IxlaBex/DWG/area_de_talhao.dwg 'C:\Teltano\AgroCAD\DWG\area_de_talhao.dwg'
     for f in LOGIN.png LOGOUT.png MENU/maximize-white-32-48.png MENU/window-restore-white-32-48.png; do
-      cp "../003_IxlaBex/IMAGES/$f" "C:\\Teltano\\AgEngine\\IMAGES\\${f//\//\\}"
+      cp "../IxlaBex/IMAGES/$f" "C:\\Teltano\\AgEngine\\IMAGES\\${f//\//\\}"
     done
     exec mono "../$bin/IxlaBex.exe"
     ;;

@@ -26,10 +26,10 @@ namespace Tests
         {
             Directory.CreateDirectory(Dir);
             Directory.SetCurrentDirectory(Dir);
-            File.Copy(Repo("001_AGInterfaces/CONFIG/COORDINATE_SYSTEMS.txt"), @"C:\Teltano\AGENGINE\CONFIG\COORDINATE_SYSTEMS.txt");
-            File.Copy(Repo("003_IxlaBex/DWG/area_de_talhao.dwg"), @"C:\Teltano\AgroCAD\DWG\area_de_talhao.dwg");
+            File.Copy(Repo("AGInterfaces/CONFIG/COORDINATE_SYSTEMS.txt"), @"C:\Teltano\AGENGINE\CONFIG\COORDINATE_SYSTEMS.txt");
+            File.Copy(Repo("IxlaBex/DWG/area_de_talhao.dwg"), @"C:\Teltano\AgroCAD\DWG\area_de_talhao.dwg");
             foreach (string image in new[] { "LOGIN.png", "LOGOUT.png", @"MENU\maximize-white-32-48.png", @"MENU\window-restore-white-32-48.png" })
-                File.Copy(Repo("003_IxlaBex/IMAGES/" + image.Replace('\\', '/')), @"C:\Teltano\AgEngine\IMAGES\" + image);
+                File.Copy(Repo("IxlaBex/IMAGES/" + image.Replace('\\', '/')), @"C:\Teltano\AgEngine\IMAGES\" + image);
             Boxes = new MessageBoxes();
             Form = new Form1();
             Form.Show();
