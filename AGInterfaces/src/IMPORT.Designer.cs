@@ -67,26 +67,26 @@ namespace AGInterfaces
 					}
 					else
 					{
-						var aggc = new ADAPT(selectedFolder, EPSG_PROJ);
-						if (aggc.IsJDFolder(selectedFolder))
+						var adapt = new ADAPT(selectedFolder, EPSG_PROJ);
+						if (adapt.IsJDFolder(selectedFolder))
 						{
-							aggc.CarregaPlugins();
-							ADAPT.PluginFormat gs = aggc._tipoGS;
+							adapt.CarregaPlugins();
+							ADAPT.PluginFormat gs = adapt._tipoGS;
 							tree.Enabled = true;
 							if (gs == ADAPT.PluginFormat.GS3_2630 | gs == ADAPT.PluginFormat.GS2_1800 | gs == ADAPT.PluginFormat.GS2_CommandCenter)
 							{
 								cbPerfil.Enabled = ckbPerfil.Checked;
-								aggc.LePerfis();
-								if (ckbPerfil.Checked && !aggc.lPerfis.Contains(cbPerfil.Text))
+								adapt.LePerfis();
+								if (ckbPerfil.Checked && !adapt.lPerfis.Contains(cbPerfil.Text))
 								{
 									cbPerfil.Items.Clear();
 									cbPerfil.Text = "";
-									for (var p = 0; p <= aggc.lPerfis.Count - 1; p++)
+									for (var p = 0; p <= adapt.lPerfis.Count - 1; p++)
 									{
-										cbPerfil.Items.Add(aggc.lPerfis[p]);
+										cbPerfil.Items.Add(adapt.lPerfis[p]);
 									}
 
-									if (aggc.lPerfis.Count == 1)
+									if (adapt.lPerfis.Count == 1)
 									{
 										cbPerfil.SelectedIndex = 0;
 										break;
@@ -98,18 +98,18 @@ namespace AGInterfaces
 									if (cbPerfil.SelectedIndex != -1)
 									{
 										cbPerfil.Update();
-										lbStatus.Text = $"{I18n.TXT("@Adapt_lbStatus_Analisar")}: {aggc.lPerfis[cbPerfil.SelectedIndex]}...";
+										lbStatus.Text = $"{I18n.TXT("@Adapt_lbStatus_Analisar")}: {adapt.lPerfis[cbPerfil.SelectedIndex]}...";
 										statusStrip.Update();
-										aggc.ImportStream(cbPerfil.SelectedIndex);
+										adapt.ImportStream(cbPerfil.SelectedIndex);
 									}
 								}
 								else
 								{
-									for (var p = 0; p <= aggc.lPerfis.Count - 1; p++)
+									for (var p = 0; p <= adapt.lPerfis.Count - 1; p++)
 									{
-										lbStatus.Text = $"{I18n.TXT("@Adapt_lbStatus_Analisar")}: {aggc.lPerfis[p]}...";
+										lbStatus.Text = $"{I18n.TXT("@Adapt_lbStatus_Analisar")}: {adapt.lPerfis[p]}...";
 										statusStrip.Update();
-										aggc.ImportStream(p);
+										adapt.ImportStream(p);
 									}
 
 									cbPerfil.Enabled = false;
@@ -120,16 +120,16 @@ namespace AGInterfaces
 								cbPerfil.Enabled = false;
 								lbStatus.Text = $"{I18n.TXT("@Adapt_lbStatus_Analisar")}...";
 								statusStrip.Update();
-								aggc.ImportStream(0);
+								adapt.ImportStream(0);
 							}
 
-							if (aggc._CardContents.Count > 0)
+							if (adapt._CardContents.Count > 0)
 							{
-								PreencheNodes(aggc._CardContents);
+								PreencheNodes(adapt._CardContents);
 								LimpaNodesVazios(tree);
 								tree.Nodes[0].EnsureVisible();
 								AddTempNode();
-								_impInstance = aggc;
+								_impInstance = adapt;
 								btnConvert.Enabled = true;
 							}
 						}

@@ -392,14 +392,14 @@ namespace AGInterfaces
         {
             // Nothing is listed unless the folder is recognised as a card. _impInstance is only
             // replaced when the card yields at least one node.
-            Models.CNH xtract = new Models.CNH(selectedFolder,EPSG_PROJ);
-            if (xtract.InstanciaCartao())
+            Models.CNH cnh = new Models.CNH(selectedFolder,EPSG_PROJ);
+            if (cnh.InstanciaCartao())
             {
-                xtract.AnalisaCartao();
-                PreencheNodes(xtract.LCFTG, xtract.LCFTT);
+                cnh.AnalisaCartao();
+                PreencheNodes(cnh.LCFTG, cnh.LCFTT);
                 if (tree.Nodes.Count > 0)
                 {
-                    _impInstance = xtract;
+                    _impInstance = cnh;
                     tree.ExpandAll();
                     tree.Nodes[0].EnsureVisible();
                 }
@@ -421,9 +421,9 @@ namespace AGInterfaces
 
         private void ReadCN1(List<Featureset> LFS)
         {
-            Models.CNH xtract = (Models.CNH)_impInstance;
-            if (_convert2shp) xtract.EPSG_OUT = 4326;
-            else xtract.EPSG_OUT = EPSG_PROJ;
+            Models.CNH cnh = (Models.CNH)_impInstance;
+            if (_convert2shp) cnh.EPSG_OUT = 4326;
+            else cnh.EPSG_OUT = EPSG_PROJ;
 
             // These options are static on the CNH model, so they apply to every extraction that
             // follows, not only to this instance.
@@ -454,7 +454,7 @@ namespace AGInterfaces
                                     tree.Update();
                                 }));
 
-                                (Boolean OK, Featureset LR) = xtract.ExtraiDados(xItem, nodeItem.Text);
+                                (Boolean OK, Featureset LR) = cnh.ExtraiDados(xItem, nodeItem.Text);
                                 if (OK && LR.Features.Count > 0)
                                 {
                                     AttributeExtensions.AddMissingFields(LR.Features);  //avoid missing fields 

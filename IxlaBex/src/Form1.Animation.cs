@@ -64,7 +64,7 @@ namespace IxlaBex
                         addin_Retag8 = AGE.AGENGINE._animationRet.FILL;
                         addin_Retag9 = AGE.AGENGINE._animationRet.FILLGAPS;
                         addin_Retag10 = AGE.AGENGINE._animationRet.TRACKS;
-                        double TOTAGIA = 0;
+                        double areaTotal = 0;
 
                         cnt = 0;
                         blobs = 0;
@@ -147,7 +147,7 @@ namespace IxlaBex
                             }
                             for (int k = 0; k < selANI.Count; k++) { selANI[k].HighLight = false; }
                             forceSpaceAsEnter = true;
-                            Coordinate CoorPnt22 = new Coordinate(getBSE.x, getBSE.y);
+                            Coordinate pontoBase = new Coordinate(getBSE.x, getBSE.y);
 
                             // Processa AÇÕES para cada linha
                             List<List<Coordinate>> newNewLines = new List<List<Coordinate>>();
@@ -170,12 +170,12 @@ namespace IxlaBex
                                         // passes a continuous back-and-forth path.
                                         if (twoList.First().Distance(newNewLines.Last().Last()) > twoList.First().Distance(newNewLines.Last().First())) { twoList.Reverse(); }
                                     }
-                                    else if (CoorPnt22.X != 0)
+                                    else if (pontoBase.X != 0)
                                     {
                                         // The first line starts at whichever end is closer to the
                                         // picked point. A point with X exactly 0 is treated as no
                                         // point picked.
-                                        if (twoList.First().Distance(CoorPnt22) > twoList.Last().Distance(CoorPnt22)) { twoList.Reverse(); }
+                                        if (twoList.First().Distance(pontoBase) > twoList.Last().Distance(pontoBase)) { twoList.Reverse(); }
                                     }
                                     newNewLines.Add(twoList);
                                 }
@@ -184,7 +184,7 @@ namespace IxlaBex
                             {
                                 List<List<Coordinate>> listLinesOld = new List<List<Coordinate>>();
                                 // Gera linhas para as replicações
-                                (listLinesOld, listBlob, TOTAGIA) = AGENGINE.AGE_ANIMATION(newNewLines, bndList, addin_retAG3, addin_retAG2, addin_Retag7, addin_Retag6);
+                                (listLinesOld, listBlob, areaTotal) = AGENGINE.AGE_ANIMATION(newNewLines, bndList, addin_retAG3, addin_retAG2, addin_Retag7, addin_Retag6);
                                 if (listLinesOld.Count > 0) { allLINES.AddRange(listLinesOld); }
                                 listLinesOld = null;
                             }
@@ -194,24 +194,24 @@ namespace IxlaBex
                             if (bndList.Count > 0 & addin_Retag9)
                             {
                                 vdLayer layOperations = doc.Layers.FindName("0");
-                                foreach (var temp33 in listBlob)
+                                foreach (var blob in listBlob)
                                 {
                                     try
                                     {
                                         // Closes each gap ring by repeating its first vertex. If
                                         // the ring was already closed, the added copy lies within
                                         // 0.01 of the start, so it is removed again and the
-                                        // polyline is drawn with the closed flag (xxxe = 1)
+                                        // polyline is drawn with the closed flag (fechada = 1)
                                         // instead.
-                                        temp33.Add(temp33[0]);
-                                        int xxxe = 0;
-                                        if (temp33.First().Distance(temp33.Last()) < 0.01) { temp33.RemoveAt(temp33.Count - 1); xxxe = 1; }
-                                        vdPolyline pipopLine21 = addPolyline(temp33, layOperations, xxxe, Color.FromArgb(0, 255, 0, 0));
-                                        pipopLine21.HatchProperties = new vdHatchProperties();
-                                        pipopLine21.HatchProperties.FillMode = VdConstFill.VdFillModeSolid;
-                                        pipopLine21.HatchProperties.FillBkColor.SystemColor = System.Drawing.Color.Black;
-                                        pipopLine21.HatchProperties.HatchPattern = doc.HatchPatterns.FindName("SOLID");
-                                        pipopLine21 = null;
+                                        blob.Add(blob[0]);
+                                        int fechada = 0;
+                                        if (blob.First().Distance(blob.Last()) < 0.01) { blob.RemoveAt(blob.Count - 1); fechada = 1; }
+                                        vdPolyline blobPolyline = addPolyline(blob, layOperations, fechada, Color.FromArgb(0, 255, 0, 0));
+                                        blobPolyline.HatchProperties = new vdHatchProperties();
+                                        blobPolyline.HatchProperties.FillMode = VdConstFill.VdFillModeSolid;
+                                        blobPolyline.HatchProperties.FillBkColor.SystemColor = System.Drawing.Color.Black;
+                                        blobPolyline.HatchProperties.HatchPattern = doc.HatchPatterns.FindName("SOLID");
+                                        blobPolyline = null;
                                     }
                                     catch { }
                                 }
@@ -252,21 +252,21 @@ namespace IxlaBex
                                 doc.CommandAction.RegenAll();
                                 if (addin_Retag6)
                                 {
-                                    var ret999 = MessageBox.Show(I18n.TXT("@ANIMATION_string3") + (TOTAGIA / 10000).ToString("0.00") + " ha" + I18n.TXT("@ANIMATION_string4"), I18n.TXT("@ANIMATION_string5"), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
-                                    if (ret999 == DialogResult.No) { addin_Retag6 = false; }
+                                    var resposta = MessageBox.Show(I18n.TXT("@ANIMATION_string3") + (areaTotal / 10000).ToString("0.00") + " ha" + I18n.TXT("@ANIMATION_string4"), I18n.TXT("@ANIMATION_string5"), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
+                                    if (resposta == DialogResult.No) { addin_Retag6 = false; }
                                     // No turns the animation off but still draws the tracks;
                                     // Cancel sets blobs to the line count, so the drawing loop
                                     // never runs.
-                                    if (ret999 == DialogResult.Cancel) { blobs = allLINES.Count; }
+                                    if (resposta == DialogResult.Cancel) { blobs = allLINES.Count; }
                                 }
                                 else
                                 {
-                                    var ret999 = MessageBox.Show(I18n.TXT("@ANIMATION_string6") + (TOTAGIA / 10000).ToString("0.00") + " ha", I18n.TXT("@ANIMATION_string5"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                    var resposta = MessageBox.Show(I18n.TXT("@ANIMATION_string6") + (areaTotal / 10000).ToString("0.00") + " ha", I18n.TXT("@ANIMATION_string5"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                 }
                             }
 
                             getBSE = null;
-                            CoorPnt22 = null;
+                            pontoBase = null;
                             newNewLines = null;
 
                         }
@@ -285,7 +285,7 @@ namespace IxlaBex
                         activeVdControl.FrameControl.CommandLine.UserText.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Animation_KeyDown); 
                         activeVdControl.FrameControl.CommandLine.UserTextEnterPressed -=
                                         new VectorDraw.Professional.vdCommandLine.UserTextEnterPressedEventHandler(this.CommandLine_TextEnterPressed);
-                        vdLayer temp34 = doc.Layers.FindName("0");
+                        vdLayer layer0 = doc.Layers.FindName("0");
                         while (blobs < allLINES.Count) // calcula cada replicação 
                         {
                             try
@@ -302,11 +302,11 @@ namespace IxlaBex
                                     {
                                         doc.ToolTipText = I18n.TXT("@ANIMATION_string7").Substring(1) + " " + I18n.TXT("@ANIMATION_string8") + " " + I18n.TXT("@ANIMATION_string9") + " " + I18n.TXT("@ANIMATION_string11");
                                         doc.Prompt(I18n.TXT("@ANIMATION_string7").Substring(1) + " " + I18n.TXT("@ANIMATION_string8") + " " + I18n.TXT("@ANIMATION_string9") + " " + I18n.TXT("@ANIMATION_string11"));
-                                        StatusCode z7y = doc.ActionUtility.getUserInt(out int nrr4);
+                                        StatusCode status = doc.ActionUtility.getUserInt(out int opcao);
                                         doc.ToolTipText = "";
                                         doc.Prompt(I18n.TXT("@GOFARM_string23"));
-                                        if (nrr4 == 1) { addin_Retag6 = false; stopAnimation = false; }
-                                        else if (nrr4 == 2)
+                                        if (opcao == 1) { addin_Retag6 = false; stopAnimation = false; }
+                                        else if (opcao == 2)
                                         {
                                             blobs = allLINES.Count; stopAnimation = false;
                                             if (vehIns != null) { vehIns.Deleted = true; }
@@ -351,19 +351,19 @@ namespace IxlaBex
                                     {
                                         if (addin_Retag8 == false)
                                         {
-                                            vdPolyline pipop13 = addPolyline(allLINES[cot], temp34, 1);
-                                            pipop13 = null;
+                                            vdPolyline faixa = addPolyline(allLINES[cot], layer0, 1);
+                                            faixa = null;
                                         }
                                         else
                                         {
                                             // With fill on, only the first four corners are drawn
                                             // as a closed, solid-filled strip.
-                                            vdPolyline pipop13 = addPolyline(new List<Coordinate> { allLINES[cot][0], allLINES[cot][1], allLINES[cot][2], allLINES[cot][3] }, doc.Layers.FindName("0"), 1);
-                                            pipop13.HatchProperties = new vdHatchProperties();
-                                            pipop13.HatchProperties.FillMode = VdConstFill.VdFillModeSolid;
-                                            pipop13.HatchProperties.FillBkColor.SystemColor = System.Drawing.Color.White;
-                                            pipop13.HatchProperties.HatchPattern = doc.HatchPatterns.FindName("SOLID");
-                                            pipop13 = null;
+                                            vdPolyline faixa = addPolyline(new List<Coordinate> { allLINES[cot][0], allLINES[cot][1], allLINES[cot][2], allLINES[cot][3] }, doc.Layers.FindName("0"), 1);
+                                            faixa.HatchProperties = new vdHatchProperties();
+                                            faixa.HatchProperties.FillMode = VdConstFill.VdFillModeSolid;
+                                            faixa.HatchProperties.FillBkColor.SystemColor = System.Drawing.Color.White;
+                                            faixa.HatchProperties.HatchPattern = doc.HatchPatterns.FindName("SOLID");
+                                            faixa = null;
                                         }
                                     }
 
@@ -376,14 +376,14 @@ namespace IxlaBex
                             {
 
                             }
-                            temp34.Lock = false;
+                            layer0.Lock = false;
 
                             // cnt holds one past the last pass drawn, so after an exception the
                             // outer loop resumes from the pass after the one that failed instead
                             // of stopping.
                             blobs = cnt;
                             if (bndList.Count > 0)
-                                AppendToHistory(doc, null, "\n" + I18n.TXT("@ANIMATION_string6") + (TOTAGIA / 10000).ToString("0.00") + " ha");
+                                AppendToHistory(doc, null, "\n" + I18n.TXT("@ANIMATION_string6") + (areaTotal / 10000).ToString("0.00") + " ha");
                         }
                         #endregion
 
@@ -395,7 +395,7 @@ namespace IxlaBex
                         Cursor.Current = Cursors.Default;
 
                         get_NfigVEH = null; listBlob = null; bndList = null;
-                        selANI = null; allLINES = null; temp34 = null; vehIns = null;
+                        selANI = null; allLINES = null; layer0 = null; vehIns = null;
                         #endregion
 
 

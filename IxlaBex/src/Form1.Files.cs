@@ -20,7 +20,7 @@ using VectorDraw.Actions;
 
 using VectorDraw.Geometry.GPS;
 using VDRAWI5 = VectorDraw.Professional.Constants;
-using VDRAP6URD = VectorDraw.Professional.vdPrimaries;
+using VDPrimaries = VectorDraw.Professional.vdPrimaries;
 using VDRAWI5FI = VectorDraw.Professional.vdFigures;
 using VDRAWI5OBJ = VectorDraw.Professional.vdObjects;
 using agEngine = AGE.AGENGINE;
@@ -102,7 +102,7 @@ namespace IxlaBex
                 doc.GlobalRenderProperties.ReferenceCrossColor = System.Drawing.Color.FromArgb(0, 255, 255, 255);
                 // The block is loaded from disk only when the drawing does not already contain it.
                 // If loading fails, the user is warned and setup continues without the block.
-                VDRAP6URD.vdBlock blockTalhao = doc.Blocks.FindName("area_de_talhao");
+                VDPrimaries.vdBlock blockTalhao = doc.Blocks.FindName("area_de_talhao");
                 if (blockTalhao == null)
                 {
                     blockTalhao = doc.Blocks.AddFromFile("C:\\Teltano\\AgroCAD\\DWG\\area_de_talhao.dwg", true);
@@ -871,9 +871,9 @@ namespace IxlaBex
         /// Returns the block used as the GPS marker. It is built once as a solid circle of radius 1
         /// and then reused from the document's blocks.
         /// </summary>
-        VDRAP6URD.vdBlock GetGPSReceiverBlock()
+        VDPrimaries.vdBlock GetGPSReceiverBlock()
         {
-            VDRAP6URD.vdBlock b = doc.Blocks.FindName("gps");
+            VDPrimaries.vdBlock b = doc.Blocks.FindName("gps");
             if (b != null)
                 return b;
             else

@@ -178,7 +178,7 @@ namespace IxlaBex
             {
                 vdLayer LAYER = criaLayer(LAY_GUIDELINES, false, GUIDELINES_COLOR);
                 gPoint pick;
-                vdFigure waste;
+                vdFigure figura;
                 bool check = false;
                 vdPolyline poly = new vdPolyline();
                 // The loop repeats until a closed polyline is picked, warning after each wrong
@@ -187,13 +187,13 @@ namespace IxlaBex
                 {
                     doc.Prompt(I18n.TXT("@AGENGINE_039").Substring(1));
                     doc.ToolTipText = I18n.TXT("@AGENGINE_039").Substring(1);
-                    StatusCode status = doc.ActionUtility.getUserEntity(out waste, out pick);
+                    StatusCode status = doc.ActionUtility.getUserEntity(out figura, out pick);
                     doc.Prompt(AGK_Translation_Loader.I18n.TXT("@GOFARM_string23"));
                     doc.ToolTipText = "";
                     if (status == StatusCode.Canceled || pick == null) return;
-                    if (waste != null && waste.GetType().ToString() == "VectorDraw.Professional.vdFigures.vdPolyline")
+                    if (figura != null && figura.GetType().ToString() == "VectorDraw.Professional.vdFigures.vdPolyline")
                     {
-                        poly = waste as vdPolyline;
+                        poly = figura as vdPolyline;
                         if (poly.Flag == VectorDraw.Professional.Constants.VdConstPlineFlag.ClosedPline)
                         {
                             check = true;

@@ -51,7 +51,7 @@ namespace AGInterfaces.Models
 
                     if (talhao.GuidanceGroupIds != null)
                     {
-                        List<Trajetorias> pacaluTraj = new List<Trajetorias>();
+                        List<Trajetorias> trajetorias = new List<Trajetorias>();
 
                         foreach (int ggId in talhao.GuidanceGroupIds)
                         {
@@ -83,10 +83,10 @@ namespace AGInterfaces.Models
                                     // Patterns with the same description and display type collapse
                                     // into one entry that gathers their ids. This is done only
                                     // within a single field.
-                                    var procura = pacaluTraj.Find(x => x.NOME == gp.Description && x.TIPO == tipo);
+                                    var procura = trajetorias.Find(x => x.NOME == gp.Description && x.TIPO == tipo);
                                     if (procura == null)
                                     {
-                                        pacaluTraj.Add(novaTraj);
+                                        trajetorias.Add(novaTraj);
                                     }
                                     else
                                     {
@@ -97,12 +97,12 @@ namespace AGInterfaces.Models
                         }
 
                         if (item.GUIDANCES == null)
-                            item.GUIDANCES = pacaluTraj.OrderBy(x => x.TIPO).ThenBy(x => x.NOME).ToList();
+                            item.GUIDANCES = trajetorias.OrderBy(x => x.TIPO).ThenBy(x => x.NOME).ToList();
                         else
-                            item.GUIDANCES.AddRange(pacaluTraj.OrderBy(x => x.TIPO).ThenBy(x => x.NOME).ToList());
+                            item.GUIDANCES.AddRange(trajetorias.OrderBy(x => x.TIPO).ThenBy(x => x.NOME).ToList());
                     }
 
-                    List<Flags> pacaluFlags = new List<Flags>();
+                    List<Flags> flags = new List<Flags>();
                     if (_dataModel.ReferenceLayers != null)
                     {
                         // Flags are collected only while item.FLAGS is still null. Once the first
@@ -115,20 +115,20 @@ namespace AGInterfaces.Models
                             foreach (var FlagGrupo in _dataModel.ReferenceLayers?.Where(x => x.FieldIds != null && x.FieldIds.Contains(item.TALHAO_ID)).GroupBy(x => x.ContextItems[2].Value).ToList())
                             {
                                 List<ShapeReferenceLayer> FlagsGrupo = new List<ShapeReferenceLayer>();
-                                foreach (ShapeReferenceLayer afg in FlagGrupo)
+                                foreach (ShapeReferenceLayer camada in FlagGrupo)
                                 {
-                                    FlagsGrupo.Add(afg);
+                                    FlagsGrupo.Add(camada);
                                 }
-                                pacaluFlags.Add(new Flags(FlagGrupo.Key, FlagsGrupo));
+                                flags.Add(new Flags(FlagGrupo.Key, FlagsGrupo));
                             }
                         }
                         if (item.FLAGS == null)
-                            item.FLAGS = pacaluFlags.OrderBy(x => x.NOME).ToList();
+                            item.FLAGS = flags.OrderBy(x => x.NOME).ToList();
                         else
-                            item.FLAGS.AddRange(pacaluFlags.OrderBy(x => x.NOME).ToList());
+                            item.FLAGS.AddRange(flags.OrderBy(x => x.NOME).ToList());
                     }
 
-                    List<OperacaoCampo> pacaluop = new List<OperacaoCampo>();
+                    List<OperacaoCampo> operacoes = new List<OperacaoCampo>();
                     if (_tipoGS == PluginFormat.GS4_4600 || _tipoGS == PluginFormat.GS3_2630 || _tipoGS == PluginFormat.GS2_1800 || _tipoGS == PluginFormat.GS2_2600 || _tipoGS == PluginFormat.GS2_CommandCenter)
                     {
                         string OP_NOME = "", OP_TIPO = "", OP_PRODUTO;
@@ -221,27 +221,27 @@ namespace AGInterfaces.Models
                                 {
                                     if (produto != null)
                                     {
-                                        op1 = pacaluop.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.NOME_OPERACAO == NomeAmigavel(OP_TIPO) && x.DATA.ToShortDateString() == dttm.ToShortDateString() && x.PRODUTO == OP_PRODUTO);
+                                        op1 = operacoes.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.NOME_OPERACAO == NomeAmigavel(OP_TIPO) && x.DATA.ToShortDateString() == dttm.ToShortDateString() && x.PRODUTO == OP_PRODUTO);
                                     }
                                     else
                                     {
-                                        op1 = pacaluop.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.NOME_OPERACAO == NomeAmigavel(OP_TIPO) && x.DATA.ToShortDateString() == dttm.ToShortDateString());
+                                        op1 = operacoes.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.NOME_OPERACAO == NomeAmigavel(OP_TIPO) && x.DATA.ToShortDateString() == dttm.ToShortDateString());
                                     }
                                 }
                                 else if (produto != null)
                                 {
-                                    op1 = pacaluop.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.NOME_OPERACAO == OP_NOME && x.DATA.ToShortDateString() == dttm.ToShortDateString() && x.PRODUTO == OP_PRODUTO);
+                                    op1 = operacoes.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.NOME_OPERACAO == OP_NOME && x.DATA.ToShortDateString() == dttm.ToShortDateString() && x.PRODUTO == OP_PRODUTO);
                                 }
                                 else
                                 {
-                                    op1 = pacaluop.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.NOME_OPERACAO == OP_NOME && x.DATA.ToShortDateString() == dttm.ToShortDateString());
+                                    op1 = operacoes.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.NOME_OPERACAO == OP_NOME && x.DATA.ToShortDateString() == dttm.ToShortDateString());
                                 }
 
                                 if (op1 == null)
                                 {
                                     if (produto != null)
                                     {
-                                        pacaluop.Add(new OperacaoCampo(
+                                        operacoes.Add(new OperacaoCampo(
                                             NomeAmigavel(OP_TIPO),
                                             OP_NOME,
                                             OP_PRODUTO,
@@ -254,7 +254,7 @@ namespace AGInterfaces.Models
                                     }
                                     else
                                     {
-                                        pacaluop.Add(new OperacaoCampo(
+                                        operacoes.Add(new OperacaoCampo(
                                                 NomeAmigavel(OP_TIPO),
                                                 OP_NOME,
                                                 OP_PRODUTO,
@@ -436,11 +436,11 @@ namespace AGInterfaces.Models
                                     // and the name plays no part in that match.
                                     if (_tipoGS == PluginFormat.ISOXML || (int)_tipoGS == 0)
                                     {
-                                        op1 = pacaluop.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.NOME_OPERACAO == OP_NOME);
+                                        op1 = operacoes.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.NOME_OPERACAO == OP_NOME);
                                     }
                                     else
                                     {
-                                        op1 = pacaluop.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.DATA == dttm);
+                                        op1 = operacoes.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.DATA == dttm);
                                     }
 
                                     if (op1 == null)
@@ -466,7 +466,7 @@ namespace AGInterfaces.Models
                                             // adds points later when it merges.
                                             if (_tipoGS == PluginFormat.FieldView || (int)_tipoGS == 0)
                                             {
-                                                pacaluop.Add(new OperacaoCampo(
+                                                operacoes.Add(new OperacaoCampo(
                                                 NomeAmigavel(OP_TIPO),
                                                 OP_NOME,
                                                 OP_PRODUTO,
@@ -479,7 +479,7 @@ namespace AGInterfaces.Models
                                             }
                                             else
                                             {
-                                                pacaluop.Add(new OperacaoCampo(
+                                                operacoes.Add(new OperacaoCampo(
                                                 NomeAmigavel(OP_TIPO),
                                                 OP_NOME,
                                                 OP_PRODUTO,
@@ -495,7 +495,7 @@ namespace AGInterfaces.Models
                                         {
                                             if (_tipoGS == PluginFormat.FieldView || (int)_tipoGS == 0)
                                             {
-                                                pacaluop.Add(new OperacaoCampo(
+                                                operacoes.Add(new OperacaoCampo(
                                                         NomeAmigavel(OP_TIPO),
                                                         OP_NOME,
                                                         OP_PRODUTO,
@@ -508,7 +508,7 @@ namespace AGInterfaces.Models
                                             }
                                             else
                                             {
-                                                pacaluop.Add(new OperacaoCampo(
+                                                operacoes.Add(new OperacaoCampo(
                                                         NomeAmigavel(OP_TIPO),
                                                         OP_NOME,
                                                         OP_PRODUTO,
@@ -556,9 +556,9 @@ namespace AGInterfaces.Models
                     }
 
                     if (item.OPERACOES == null)
-                        item.OPERACOES = pacaluop.OrderByDescending(x => x.DATA).ThenBy(x => x.NOME_TELA).ToList();
+                        item.OPERACOES = operacoes.OrderByDescending(x => x.DATA).ThenBy(x => x.NOME_TELA).ToList();
                     else
-                        item.OPERACOES.AddRange(pacaluop.OrderByDescending(x => x.DATA).ThenBy(x => x.NOME_TELA).ToList());
+                        item.OPERACOES.AddRange(operacoes.OrderByDescending(x => x.DATA).ThenBy(x => x.NOME_TELA).ToList());
 
                     // The whole list is sorted again so that operations from all similar fields
                     // are ordered together: newest first, then by screen name.

@@ -29,7 +29,7 @@ namespace AGInterfaces.Models
         /// </summary>
         private (bool sucess, Featureset data) ExtraiGuidances(Trajetorias guidances)
         {
-            Featureset goj = new Featureset(GeometryType.Line);
+            Featureset retorno = new Featureset(GeometryType.Line);
 
             bool imported = false;
             List<LINHAS> INTERCALAD = new List<LINHAS>();
@@ -41,7 +41,7 @@ namespace AGInterfaces.Models
                 {
                     // An id missing from the catalog ends the whole extraction, so any patterns
                     // already gathered in the lists are dropped and never converted.
-                    return (imported, goj);
+                    return (imported, retorno);
                 }
 
                 if (guidances.TIPO == I18n.TXT("@Adapt_obj_AbLine"))
@@ -134,7 +134,7 @@ namespace AGInterfaces.Models
                     #region Pivot
                     // Replaces the line featureset, so the pivot output is point geometry. Each
                     // pivot id reaching here recreates it.
-                    goj = new Featureset(GeometryType.Point);
+                    retorno = new Featureset(GeometryType.Point);
 
                     var teste = (PivotGuidancePattern)gp;
                     // Center coordinates are read as nullable, and .Value throws if X or Y is
@@ -164,21 +164,21 @@ namespace AGInterfaces.Models
                 }
             }
             // Lines and points are checked separately, each with its own first coordinate. If both
-            // lists hold data, the point result replaces the line result in goj.
+            // lists hold data, the point result replaces the line result in retorno.
             if (INTERCALAD.Count > 0)
             {
                 (bool sucess, int epsg) epsg = IMPORT.CS_CHECK(INTERCALAD[0].PONTOS[0].Y, INTERCALAD[0].PONTOS[0].X, EPSG_OUT);
                 EPSG_OUT = epsg.epsg;
                 if (!epsg.sucess)
                 {
-                    return (false, goj);
+                    return (false, retorno);
                 }
 
-                goj.EPSG = EPSG_OUT;
+                retorno.EPSG = EPSG_OUT;
 
-                // The featureset built by ToFeatureset replaces goj, so the EPSG set on the
+                // The featureset built by ToFeatureset replaces retorno, so the EPSG set on the
                 // previous line applies only to the object being discarded.
-                goj = ToFeatureset(INTERCALAD, CLIENTE, FAZENDA, TALHAO, null, goj.GeometryType, null, EPSG_OUT);
+                retorno = ToFeatureset(INTERCALAD, CLIENTE, FAZENDA, TALHAO, null, retorno.GeometryType, null, EPSG_OUT);
                 imported = true;
             }
             if (PONTO.Count > 0)
@@ -187,13 +187,13 @@ namespace AGInterfaces.Models
                 EPSG_OUT = epsg.epsg;
                 if (!epsg.sucess)
                 {
-                    return (false, goj);
+                    return (false, retorno);
                 }
-                goj.EPSG = EPSG_OUT;
-                goj = ToFeatureset(PONTO, CLIENTE, FAZENDA, TALHAO, null, EPSG_OUT);
+                retorno.EPSG = EPSG_OUT;
+                retorno = ToFeatureset(PONTO, CLIENTE, FAZENDA, TALHAO, null, EPSG_OUT);
                 imported = true;
             }
-            return (imported, goj);
+            return (imported, retorno);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace AGInterfaces.Models
         /// </summary>
         private (bool sucess, Featureset data) ExtraiFlags(Flags LFlags)
         {
-            Featureset goj = new Featureset(GeometryType.Points);
+            Featureset retorno = new Featureset(GeometryType.Points);
 
             bool imported = false;
             List<SpatialValue> PONTO = new List<SpatialValue>();
@@ -224,7 +224,7 @@ namespace AGInterfaces.Models
                             {
                                 // Creates a new featureset for every multipoint shape, but PONTO
                                 // keeps adding across all shapes and layers.
-                                goj = new Featureset(GeometryType.Point);
+                                retorno = new Featureset(GeometryType.Point);
                                 foreach (Point v in ((MultiPoint)item.Shape).Points)
                                 {
                                     double? x = v.X;
@@ -302,12 +302,12 @@ namespace AGInterfaces.Models
                 EPSG_OUT = epsg.epsg;
                 if (!epsg.sucess)
                 {
-                    return (false, goj);
+                    return (false, retorno);
                 }
 
-                goj.EPSG = EPSG_OUT;
+                retorno.EPSG = EPSG_OUT;
 
-                goj = ToFeatureset(PONTO, CLIENTE, FAZENDA, TALHAO, null, EPSG_OUT);
+                retorno = ToFeatureset(PONTO, CLIENTE, FAZENDA, TALHAO, null, EPSG_OUT);
                 imported = true;
             }
             if (BOUNDARY.Count > 0)
@@ -318,12 +318,12 @@ namespace AGInterfaces.Models
                 EPSG_OUT = epsg.epsg;
                 if (!epsg.sucess)
                 {
-                    return (false, goj);
+                    return (false, retorno);
                 }
 
-                goj.EPSG = EPSG_OUT;
+                retorno.EPSG = EPSG_OUT;
                 // Boundary rings are passed as polygons.
-                goj = ToFeatureset(BOUNDARY, CLIENTE, FAZENDA, TALHAO, I18n.TXT("@Adapt_obj_Flags"), GeometryType.Polygon, dataHoraBoundary, EPSG_OUT);
+                retorno = ToFeatureset(BOUNDARY, CLIENTE, FAZENDA, TALHAO, I18n.TXT("@Adapt_obj_Flags"), GeometryType.Polygon, dataHoraBoundary, EPSG_OUT);
                 imported = true;
             }
             if (INTERCALAD.Count > 0)
@@ -332,14 +332,14 @@ namespace AGInterfaces.Models
                 EPSG_OUT = epsg.epsg;
                 if (!epsg.sucess)
                 {
-                    return (false, goj);
+                    return (false, retorno);
                 }
 
-                goj.EPSG = EPSG_OUT;
-                goj = ToFeatureset(INTERCALAD, CLIENTE, FAZENDA, TALHAO, I18n.TXT("@Adapt_obj_Flags"), GeometryType.Line, dataHora, EPSG_OUT);
+                retorno.EPSG = EPSG_OUT;
+                retorno = ToFeatureset(INTERCALAD, CLIENTE, FAZENDA, TALHAO, I18n.TXT("@Adapt_obj_Flags"), GeometryType.Line, dataHora, EPSG_OUT);
                 imported = true;
             }
-            return (imported, goj);
+            return (imported, retorno);
         }
     }
 }

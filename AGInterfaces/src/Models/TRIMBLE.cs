@@ -226,29 +226,29 @@ namespace AGInterfaces.Models
         }
         // Only ring 0 of each polygon is used as its outer ring. Any further rings, such as holes,
         // are dropped.
-        var pologs = new List<Teltano.GeoAPI.Polygon>();
+        var poligonos = new List<Teltano.GeoAPI.Polygon>();
         var NOME = I18n.TXT("@Adapt_obj_BoundaryExt");
 
         foreach (var poly in polygons)
         {
           Trimble.Ag.FarmModel.Spatial.Line line = poly[0];
 
-          var pologon = new Teltano.GeoAPI.Polygon()
+          var poligono = new Teltano.GeoAPI.Polygon()
           {
             OuterRing = line.ToTcgPoint(4326, EPSG_OUT)
           };
-          pologs.Add(pologon);
+          poligonos.Add(poligono);
         }
         // All boundary polygons share a single identifier and become one multipolygon feature.
         var id = Database.CreateAGKID(CLIENTE, FAZENDA, TALHAO, "00", "BEX", NOME);
 
-        var mPolog = new Teltano.GeoAPI.MultiPolygon()
+        var multiPoligono = new Teltano.GeoAPI.MultiPolygon()
         {
           Attributes = AddDefaultAtts(NOME, I18n.TXT("@Adapt_obj_Boundary"), null, DATE, id),
-          Polygons = pologs
+          Polygons = poligonos
         };
 
-        fs.AddFeature(mPolog);
+        fs.AddFeature(multiPoligono);
         foiCriado = true;
       }
       return (foiCriado, fs);
@@ -494,13 +494,13 @@ namespace AGInterfaces.Models
               // rings of one landmark share the same identifier.
               var AGKID = Database.CreateAGKID(CLIENTE, FAZENDA, TALHAO, "00", "BIN", marco.Name, "P");
 
-              var pologon = new Teltano.GeoAPI.Polygon()
+              var poligono = new Teltano.GeoAPI.Polygon()
               {
                 OuterRing = rings.ToTcgPoint(4326, EPSG_OUT),
                 Attributes = this.AddDefaultAtts(marco.Name, I18n.TXT("@OBSTACLES"), null, marco.UpdatedUTC, AGKID)
               };
 
-              fs.AddFeature(pologon);
+              fs.AddFeature(poligono);
             }
           }
         }
@@ -567,13 +567,13 @@ namespace AGInterfaces.Models
             {
               var AGKID = Database.CreateAGKID(CLIENTE, FAZENDA, TALHAO, "00", "BIN", marco.Name, "NP");
 
-              var pologon = new Teltano.GeoAPI.Polygon()
+              var poligono = new Teltano.GeoAPI.Polygon()
               {
                 OuterRing = rings.ToTcgPoint(4326, EPSG_OUT),
                 Attributes = this.AddDefaultAtts(marco.Name, I18n.TXT("@OBSTACLES"), null, marco.UpdatedUTC, AGKID)
               };
 
-              fs.AddFeature(pologon);
+              fs.AddFeature(poligono);
             }
           }
 
@@ -654,11 +654,11 @@ namespace AGInterfaces.Models
                   continue;
               }
 
-              var pologon = new Teltano.GeoAPI.Polygon()
+              var poligono = new Teltano.GeoAPI.Polygon()
               {
                 OuterRing = poly.ToTcgPoint(4326, EPSG_OUT)
               };
-              polygons.Add(pologon);
+              polygons.Add(poligono);
             }
 
             if (polygons.Count != 0)
