@@ -216,13 +216,13 @@ namespace IxlaBex
                             // Index 6 is skipped, and fewer than eight fields throws
                             // IndexOutOfRange.
                             string[] fields = info.DATA.Split('#');
-                            string client = Convert.ToString(fields[0]);
-                            string farm = Convert.ToString(fields[1]);
-                            string field = Convert.ToString(fields[2]);
-                            string type = Convert.ToString(fields[4]);
-                            string group = Convert.ToString(fields[3]);
-                            string groupNr = Convert.ToString(fields[5]);
-                            string rate = Convert.ToString(fields[7]);
+                            string client = fields[0];
+                            string farm = fields[1];
+                            string field = fields[2];
+                            string type = fields[4];
+                            string group = fields[3];
+                            string groupNr = fields[5];
+                            string rate = fields[7];
                             string groupName = group;
 
                             var apObject = new APObject();
@@ -258,13 +258,13 @@ namespace IxlaBex
                         if (point != null)
                         {
                             string[] fields = info.DATA.Split('#');
-                            string client = Convert.ToString(fields[0]);
-                            string farm = Convert.ToString(fields[1]);
-                            string field = Convert.ToString(fields[2]);
-                            string type = Convert.ToString(fields[4]);
-                            string group = Convert.ToString(fields[3]);
-                            string groupNr = Convert.ToString(fields[5]);
-                            string rate = Convert.ToString(fields[7]);
+                            string client = fields[0];
+                            string farm = fields[1];
+                            string field = fields[2];
+                            string type = fields[4];
+                            string group = fields[3];
+                            string groupNr = fields[5];
+                            string rate = fields[7];
                             string groupName = group;
 
                             var apObject = new APObject();

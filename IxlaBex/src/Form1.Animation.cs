@@ -272,7 +272,7 @@ namespace IxlaBex
                         }
                         catch (System.Exception ex)
                         {
-                            MessageBox.Show(ex.Message.ToString());
+                            MessageBox.Show(ex.Message);
                         }
                         #endregion
 

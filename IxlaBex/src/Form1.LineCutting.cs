@@ -139,7 +139,7 @@ namespace IxlaBex
             }
             finally
             {
-                commandEnd(87, true, true, true, true, sender);
+                commandEnd(GO_ID.TURNS, true, true, true, true, sender);
             }
         }
 

@@ -107,7 +107,7 @@ namespace IxlaBex {
                 }
 
                 try {
-                    int add = (int)STEP;
+                    int add = STEP;
                     // Snake, 1-3-5 and PAT 1 each make one pass over all rows. Otherwise the outer
                     // loop makes STEP passes, one for each starting offset i, and each pass takes
                     // every STEP-th row. With STEP 3 the passes use rows 0,3,6..., then 1,4,7...,
@@ -142,12 +142,12 @@ namespace IxlaBex {
                                 if (Direction)
                                 {
                                     temp = VIndStart;
-                                    VIndStart += (int)STEP;
+                                    VIndStart += STEP;
                                 }
                                 else
                                 {
                                     temp = VIndEnd;
-                                    VIndEnd -= (int)STEP;
+                                    VIndEnd -= STEP;
                                 }
                             }
                             else
@@ -165,9 +165,9 @@ namespace IxlaBex {
                                         // held back, so each pair of iterations goes out along one
                                         // row and back along a row STEP further on. When that
                                         // row would pass the last one, row j is taken instead.
-                                        if (temp + (int)STEP < plantation.Count)
+                                        if (temp + STEP < plantation.Count)
                                         {
-                                            temp += (int)STEP;
+                                            temp += STEP;
                                             j--;
                                         }
                                         else
@@ -184,7 +184,7 @@ namespace IxlaBex {
                             {
                                 //Garantees snake when using more than 7 rows without breaking break in the middle (end group broken in two)
                                 int remainder = 0;
-                                Math.DivRem(j, (int)STEP, out remainder);
+                                Math.DivRem(j, STEP, out remainder);
                                 // At every STEP boundary the snake jumps to the next group start
                                 // so a group is not split between two turns. When that jump would
                                 // pass the last row, it takes rows from the end instead (Count-1,
@@ -192,8 +192,8 @@ namespace IxlaBex {
                                 // it has got.
                                 if (ForceSNA && j > 0 && remainder == 0)
                                 {
-                                    if (j + (int)STEP < plantation.Count)
-                                        temp = j + (int)STEP;
+                                    if (j + STEP < plantation.Count)
+                                        temp = j + STEP;
                                     else
                                     {
                                         temp = plantation.Count - greaterShift;
@@ -272,15 +272,15 @@ namespace IxlaBex {
                             // Snake rows are split into tours of 2*STEP rows each. GetRange throws
                             // on the last, shorter chunk, and the catch adds the remainder as a
                             // final tour.
-                            for(int c = 0; c < crossTurnArcs.Count; c += (int)(STEP * 2))
+                            for(int c = 0; c < crossTurnArcs.Count; c += STEP * 2)
                             {
                                 try 
                                 {
-                                    pltours.Add(crossTurnArcs.GetRange(c, (int)(STEP * 2))); 
+                                    pltours.Add(crossTurnArcs.GetRange(c, STEP * 2)); 
                                 }
                                 catch 
                                 {
-                                    Math.DivRem(crossTurnArcs.Count, (int)(STEP * 2), out result);
+                                    Math.DivRem(crossTurnArcs.Count, STEP * 2, out result);
                                     if (result > 0)
                                         pltours.Add(crossTurnArcs.GetRange(c, result));
                                 }

@@ -306,7 +306,7 @@ namespace AGInterfaces.Models
                                 // several, the first when there is one, and the default date when
                                 // there are none. When TimeScopes is null, none of these branches
                                 // match and the new empty TimeScope is kept.
-                                if ((int)_tipoGS != 0)
+                                if (_tipoGS != PluginFormat.CNH)
                                 {
                                     if (resumos[0].TimeScopes?.Count == 0)
                                         dataop.TimeStamp1 = dttm;
@@ -350,7 +350,7 @@ namespace AGInterfaces.Models
                             {
                                 OP_NOME = loggedData.Description;
                             }
-                            else if ((int)_tipoGS == 0)
+                            else if (_tipoGS == PluginFormat.CNH)
                             {
                                 // Format 0 takes its name from the matching work record, so an
                                 // unresolved WorkRecordId throws here.
@@ -434,7 +434,7 @@ namespace AGInterfaces.Models
                                     // ISOXML and format 0 merge by type and name, ignoring the
                                     // date. The other formats merge by type and exact timestamp,
                                     // and the name plays no part in that match.
-                                    if (_tipoGS == PluginFormat.ISOXML || (int)_tipoGS == 0)
+                                    if (_tipoGS == PluginFormat.ISOXML || _tipoGS == PluginFormat.CNH)
                                     {
                                         op1 = operacoes.Find(x => x.OPERACAO == NomeAmigavel(OP_TIPO) && x.NOME_OPERACAO == OP_NOME);
                                     }
@@ -464,7 +464,7 @@ namespace AGInterfaces.Models
                                             // Only FieldView and format 0 store the accumulated
                                             // point count. Other formats store -1, while ISOXML
                                             // adds points later when it merges.
-                                            if (_tipoGS == PluginFormat.FieldView || (int)_tipoGS == 0)
+                                            if (_tipoGS == PluginFormat.FieldView || _tipoGS == PluginFormat.CNH)
                                             {
                                                 operacoes.Add(new OperacaoCampo(
                                                 NomeAmigavel(OP_TIPO),
@@ -493,7 +493,7 @@ namespace AGInterfaces.Models
                                         }
                                         else
                                         {
-                                            if (_tipoGS == PluginFormat.FieldView || (int)_tipoGS == 0)
+                                            if (_tipoGS == PluginFormat.FieldView || _tipoGS == PluginFormat.CNH)
                                             {
                                                 operacoes.Add(new OperacaoCampo(
                                                         NomeAmigavel(OP_TIPO),
