@@ -498,7 +498,7 @@ namespace IxlaBex
         }
 
         /// <summary>
-        /// The fillet of two picked lines is teste_Click (Form1.TestCommands.cs, "FILLET EXAMPLE"). That body
+        /// The fillet of two picked lines is teste_Click (Form1.MatchProps.cs, "FILLET EXAMPLE"). That body
         /// ends with commandEnd(-1), so this command's number is put back for the Space repeat.
         /// </summary>
         private void fillet_Click(object sender, EventArgs e)
