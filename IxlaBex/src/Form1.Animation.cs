@@ -36,10 +36,10 @@ namespace IxlaBex
                 Form1.lastButton = 106;
                 try
                 {
-                    int RET1, VEH = 0;
-                    string addin_retAG1 = "";
-                    double addin_retAG2 = 0, addin_retAG3 = 0;
-                    bool addin_Retag6 = false, addin_Retag7 = false, addin_Retag8 = false, addin_Retag9 = false, addin_Retag10 = false;
+                    int RET1, velocidade = 0;
+                    string veiculo = "";
+                    double largura = 0, passo = 0;
+                    bool animar = false, falhas = false, preencher = false, preencherFalhas = false, trajeto = false;
 
                     int actualDelay = 20;
                     int i, cnt, blobs;
@@ -53,17 +53,17 @@ namespace IxlaBex
 
                     if (RET1 == 1)
                     {
-                        addin_retAG1 = AGE.AGENGINE._animationRet.VEHICLE;
-                        addin_retAG2 = AGE.AGENGINE._animationRet.WIDTH;
-                        addin_retAG3 = AGE.AGENGINE._animationRet.STEP;
-                        VEH = AGE.AGENGINE._animationRet.SPEED;
-                        addin_Retag7 = AGE.AGENGINE._animationRet.GAPS;
+                        veiculo = AGE.AGENGINE._animationRet.VEHICLE;
+                        largura = AGE.AGENGINE._animationRet.WIDTH;
+                        passo = AGE.AGENGINE._animationRet.STEP;
+                        velocidade = AGE.AGENGINE._animationRet.SPEED;
+                        falhas = AGE.AGENGINE._animationRet.GAPS;
                         // The dialog reports NOANIMATION, so the flag is inverted here;
-                        // addin_Retag6 is true when the vehicle should actually move.
-                        addin_Retag6 = (AGE.AGENGINE._animationRet.NOANIMATION == false);
-                        addin_Retag8 = AGE.AGENGINE._animationRet.FILL;
-                        addin_Retag9 = AGE.AGENGINE._animationRet.FILLGAPS;
-                        addin_Retag10 = AGE.AGENGINE._animationRet.TRACKS;
+                        // animar is true when the vehicle should actually move.
+                        animar = (AGE.AGENGINE._animationRet.NOANIMATION == false);
+                        preencher = AGE.AGENGINE._animationRet.FILL;
+                        preencherFalhas = AGE.AGENGINE._animationRet.FILLGAPS;
+                        trajeto = AGE.AGENGINE._animationRet.TRACKS;
                         double areaTotal = 0;
 
                         cnt = 0;
@@ -72,7 +72,7 @@ namespace IxlaBex
                         List<List<Coordinate>> listBlob = new List<List<Coordinate>> { };
                         List<Coordinate> bndList = new List<Coordinate> { };
 
-                        if (addin_Retag7)
+                        if (falhas)
                         {
                             doc.Prompt(I18n.TXT("@ANIMATION_string1").Substring(1));
                             doc.ToolTipText = I18n.TXT("@ANIMATION_string1").Substring(1);
@@ -114,7 +114,7 @@ namespace IxlaBex
                         if (selANI == null || selANI.Count == 0) { return; }
                         List<List<Coordinate>> allLINES = new List<List<Coordinate>>();
 
-                        vdBlock get_NfigVEH = doc.Blocks.FindName(addin_retAG1);
+                        vdBlock get_NfigVEH = doc.Blocks.FindName(veiculo);
                         // A block definition marked deleted is treated as absent, so the vehicle
                         // drawing is loaded again from file below.
                         if (get_NfigVEH != null && get_NfigVEH.Deleted == true)
@@ -129,7 +129,7 @@ namespace IxlaBex
                             // Stays at the origin when animation is off; the X == 0 test further
                             // down then skips orienting the first line toward a start point.
                             gPoint getBSE = new gPoint(0, 0, 0);
-                            if (addin_Retag6)
+                            if (animar)
                             {
                                 doc.Prompt(I18n.TXT("@ANIMATION_string10").Substring(1));
                                 doc.ToolTipText = I18n.TXT("@ANIMATION_string10").Substring(1);
@@ -184,14 +184,14 @@ namespace IxlaBex
                             {
                                 List<List<Coordinate>> listLinesOld = new List<List<Coordinate>>();
                                 // Gera linhas para as replicações
-                                (listLinesOld, listBlob, areaTotal) = AGENGINE.AGE_ANIMATION(newNewLines, bndList, addin_retAG3, addin_retAG2, addin_Retag7, addin_Retag6);
+                                (listLinesOld, listBlob, areaTotal) = AGENGINE.AGE_ANIMATION(newNewLines, bndList, passo, largura, falhas, animar);
                                 if (listLinesOld.Count > 0) { allLINES.AddRange(listLinesOld); }
                                 listLinesOld = null;
                             }
 
                             // Gaps are only drawn when a boundary exists and fill-gaps is on; the
                             // non-short-circuit & evaluates both sides, which has no effect here.
-                            if (bndList.Count > 0 & addin_Retag9)
+                            if (bndList.Count > 0 & preencherFalhas)
                             {
                                 vdLayer layOperations = doc.Layers.FindName("0");
                                 foreach (var blob in listBlob)
@@ -220,10 +220,10 @@ namespace IxlaBex
 
                             //
                             // Ação para o veículo
-                            if (addin_Retag6)
+                            if (animar)
                             {
                                 // "---" in the dialog means no vehicle; only the tracks are drawn.
-                                if (addin_retAG1 != "---")
+                                if (veiculo != "---")
                                 {
                                     gPoint blockInsPnt;
                                     // Indexes [0][0] and [0][1] assume at least one ordered line;
@@ -231,13 +231,13 @@ namespace IxlaBex
                                     blockInsPnt = new gPoint(newNewLines[0][0].X, newNewLines[0][0].Y, 0);
                                     if (get_NfigVEH != null)
                                     {
-                                        get_NfigVEH = InsertExistentBlock(addin_retAG1, blockInsPnt, new List<string>());
+                                        get_NfigVEH = InsertExistentBlock(veiculo, blockInsPnt, new List<string>());
                                     }
                                     else
                                     {
                                         // Uses the vehicle drawing found in the Vehicles folder
                                         // when the block is not yet in the document.
-                                        get_NfigVEH = InsertDrawingAsBlock(doc, @"C:\Teltano\AgroCAD\Config\Vehicles\" + addin_retAG1 + ".dwg", addin_retAG1, blockInsPnt, new List<string>());
+                                        get_NfigVEH = InsertDrawingAsBlock(doc, @"C:\Teltano\AgroCAD\Config\Vehicles\" + veiculo + ".dwg", veiculo, blockInsPnt, new List<string>());
                                     }
 
                                     gPoint ptoInic = new gPoint(newNewLines[0][1].X, newNewLines[0][1].Y, 0);
@@ -250,10 +250,10 @@ namespace IxlaBex
                             if (bndList.Count > 0)
                             {
                                 doc.CommandAction.RegenAll();
-                                if (addin_Retag6)
+                                if (animar)
                                 {
                                     var resposta = MessageBox.Show(I18n.TXT("@ANIMATION_string3") + (areaTotal / 10000).ToString("0.00") + " ha" + I18n.TXT("@ANIMATION_string4"), I18n.TXT("@ANIMATION_string5"), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
-                                    if (resposta == DialogResult.No) { addin_Retag6 = false; }
+                                    if (resposta == DialogResult.No) { animar = false; }
                                     // No turns the animation off but still draws the tracks;
                                     // Cancel sets blobs to the line count, so the drawing loop
                                     // never runs.
@@ -305,7 +305,7 @@ namespace IxlaBex
                                         StatusCode status = doc.ActionUtility.getUserInt(out int opcao);
                                         doc.ToolTipText = "";
                                         doc.Prompt(I18n.TXT("@GOFARM_string23"));
-                                        if (opcao == 1) { addin_Retag6 = false; stopAnimation = false; }
+                                        if (opcao == 1) { animar = false; stopAnimation = false; }
                                         else if (opcao == 2)
                                         {
                                             blobs = allLINES.Count; stopAnimation = false;
@@ -337,19 +337,19 @@ namespace IxlaBex
                                     double pY = (allLINES[cot][1].Y + allLINES[cot][2].Y) / 2;
 
 
-                                    if (addin_Retag6)
+                                    if (animar)
                                     {
                                         await Task.Delay(actualDelay);
-                                        if (addin_retAG1 != "---")
+                                        if (veiculo != "---")
                                         {
                                             vehIns = BlockReposition(doc, get_NfigVEH, new gPoint(pX, pY, 0), vehIns);
                                         }
                                     }
 
                                     // Cria polyline com o trajeto completo!
-                                    if (addin_Retag10)
+                                    if (trajeto)
                                     {
-                                        if (addin_Retag8 == false)
+                                        if (preencher == false)
                                         {
                                             vdPolyline faixa = addPolyline(allLINES[cot], layer0, 1);
                                             faixa = null;
