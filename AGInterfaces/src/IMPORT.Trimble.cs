@@ -23,8 +23,8 @@ namespace AGInterfaces
         {
             var index = -1;
             TreeNode nodeRoot = null;
-            TreeNode nodeCouncil = null;
-            TreeNode nodeWard = null;
+            TreeNode nodeFarm = null;
+            TreeNode nodeField = null;
 
 
             TreeNode[] nodesSelected = null;
@@ -44,28 +44,28 @@ namespace AGInterfaces
                 else
                     nodeRoot = nodesSelected[0];
 
-                var _councils = _catalog.Farms.Where(x => x.Client.Key == grower.Key).OrderBy(x => x.Name).ToList();
-                foreach (var farm in _councils)
+                var _farms = _catalog.Farms.Where(x => x.Client.Key == grower.Key).OrderBy(x => x.Name).ToList();
+                foreach (var farm in _farms)
                 {
                     index++;
                     nodesSelected = nodeRoot.Nodes.Find(farm.Name.ToLowerInvariant(), false);
                     if (nodesSelected.Length == 0)
-                        nodeCouncil = nodeRoot.Nodes.Add(farm.Name.ToLowerInvariant(), farm.Name);
+                        nodeFarm = nodeRoot.Nodes.Add(farm.Name.ToLowerInvariant(), farm.Name);
                     else
-                        nodeCouncil = nodesSelected[0];
+                        nodeFarm = nodesSelected[0];
 
-                    var _wards = _catalog.Fields.Where(x => x.Farm != null && x.Farm.Key == farm.Key).OrderBy(x => x.Name).ToList();
-                    foreach (var field in _wards)
+                    var _farmFields = _catalog.Fields.Where(x => x.Farm != null && x.Farm.Key == farm.Key).OrderBy(x => x.Name).ToList();
+                    foreach (var field in _farmFields)
                     {
                         index++;
 
-                        nodesSelected = nodeCouncil.Nodes.Find(field.Name.ToLowerInvariant(), false);
+                        nodesSelected = nodeFarm.Nodes.Find(field.Name.ToLowerInvariant(), false);
                         if (nodesSelected.Length == 0)
-                            nodeWard = nodeCouncil.Nodes.Add(field.Name.ToLowerInvariant(), field.Name);
+                            nodeField = nodeFarm.Nodes.Add(field.Name.ToLowerInvariant(), field.Name);
                         else
-                            nodeWard = nodesSelected[0];
+                            nodeField = nodesSelected[0];
 
-                        AddFieldContents(field, nodeWard);
+                        AddFieldContents(field, nodeField);
                     }
                 }
             }
@@ -77,17 +77,17 @@ namespace AGInterfaces
                 var NotDefined = I18n.TXT("@NotDefinedName");
 
                 nodeRoot = tree.Nodes.Add(NotDefined, NotDefined);
-                nodeCouncil = nodeRoot.Nodes.Add(NotDefined, NotDefined);
+                nodeFarm = nodeRoot.Nodes.Add(NotDefined, NotDefined);
                 foreach (var field in _fields)
                 {
                     index++;
-                    nodesSelected = nodeCouncil.Nodes.Find(field.Name.ToLowerInvariant(), false);
+                    nodesSelected = nodeFarm.Nodes.Find(field.Name.ToLowerInvariant(), false);
                     if (nodesSelected.Length == 0)
-                        nodeWard = nodeCouncil.Nodes.Add(field.Name.ToLowerInvariant(), field.Name);
+                        nodeField = nodeFarm.Nodes.Add(field.Name.ToLowerInvariant(), field.Name);
                     else
-                        nodeWard = nodesSelected[0];
+                        nodeField = nodesSelected[0];
 
-                    AddFieldContents(field, nodeWard);
+                    AddFieldContents(field, nodeField);
                 }
             }
         }
