@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Builds the suite and starts one of its programs under Mono, on the display it is given:
-#   ./start.sh import     the import program (001)
-#   ./start.sh editor     the CAD editor (003)
+#   ./start.sh import     the import program (AGInterfaces)
+#   ./start.sh editor     the CAD editor (IxlaBex)
 # The programs' fixed Windows paths are plain file names on Linux: they are laid out here, the
 # ones beside the exe in its folder and the C:\Teltano\... ones in the working folder run/.
 set -euo pipefail
