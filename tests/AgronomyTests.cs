@@ -263,6 +263,12 @@ namespace Tests
                 Type(w, d, "GOPIV", new[] { "OK" }, new gPoint(1000, 0));
                 Assert.Equal(new[] { 50.0, 100, 150 }, On<vdPolyline>(w, "0").Where(p => p.VertexList[0].x > 500).Select(p => Math.Round(p.VertexList.ArrayItems.Max(v => v.x) - 1000, 6)));
                 Assert.Equal(112, w.Get<int>("lastButton"));
+
+                // A road wider than the field leaves no field part; the kept outline stays.
+                w.Boxes.Answer = DialogResult.Yes;
+                vdPolyline kept = Poly(w, Form1.LAY_FIELDS, true, 2000, 0, 2100, 0, 2100, 100, 2000, 100);
+                Type(w, d, "GOROA", new[] { "600" }, kept, "", Poly(w, "0", false, 2050, -10, 2050, 110), "");
+                Assert.False(kept.Deleted);
             }
         }
 

@@ -70,10 +70,11 @@ namespace Tests
         }
     }
 
-    // Message boxes are answered No (or closed) and their text kept.
+    // Message boxes are answered No (or closed), or as Answer says, and their text kept.
     internal class MessageBoxes : IDisposable
     {
         internal readonly List<string> Messages = new List<string>();
+        internal DialogResult Answer = DialogResult.No;
         private readonly Timer _timer = new Timer { Interval = 50 };
 
         internal MessageBoxes()
@@ -86,7 +87,7 @@ namespace Tests
                     if (text != null)
                     {
                         Messages.Add((string)text.GetValue(f));
-                        f.DialogResult = DialogResult.No;
+                        f.DialogResult = Answer;
                         f.Close();
                         return;
                     }

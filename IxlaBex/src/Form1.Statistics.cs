@@ -204,16 +204,16 @@ namespace IxlaBex {
                 List<List<Coordinate>> ORIGEM = result.Item2;
 
 
-                // The source outlines are marked deleted before the result is checked. If CROP is
-                // empty, the return below leaves them deleted.
-                for (int i = 0; i < selPOLITMP.Count; ++i) selPOLITMP[i].Deleted = true;
+                // Without KEEPORI the source outlines are marked deleted before the result is
+                // checked. If CROP is empty, the return below leaves them deleted.
+                for (int i = 0; i < selPOLITMP.Count; ++i) selPOLITMP[i].Deleted = !KEEPORI;
                 if (ORIGEM != null && ORIGEM.Count > 0) this.addPolyline(ORIGEM, doc.Layers.FindName("0"), 1);
                 
                 if (CROP.Count < 1 || CROP == null) return;
 
                 if (KEEPORI) {
-                    // With KEEPORI set, the deletion flag is cleared again, so the originals stay
-                    // in the drawing next to the cut result.
+                    // With KEEPORI set, the deletion flag stays cleared, so the originals stay in
+                    // the drawing next to the cut result.
                     for (int i = 0; i < selPOLITMP.Count; ++i) selPOLITMP[i].Deleted = false;
                     this.addPolyline(CROP, LAYER, 1);
                 } else {
