@@ -145,6 +145,12 @@ namespace Tests
                     Assert.True(File.Exists(Path.Combine(Data, "@Adapt_obj_Boundary_[Cliente A]-[Fazenda Boa]-[Talhao 1].shp")));
                 }
                 Assert.Contains("C='Talhao 1'", File.ReadAllText(Path.Combine(folder, "TASKDATA.XML")));
+                Assert.Contains("C='Talhao <1'", File.ReadAllText(Path.Combine(folder, "TASKDATA - Copy.xml")));
+
+                // A second card with three stray '<' is repaired as the first one was.
+                string file = Path.Combine(folder, "TASKDATA.XML");
+                File.WriteAllText(file, File.ReadAllText(file).Replace("'Cliente A'", "'Cliente <A'").Replace("'Cliente B'", "'Cliente <B'").Replace("'Fazenda Boa'", "'Fazenda <Boa'"));
+                Assert.Equal(new[] { "Cliente A", "Cliente B" }, Texts(w.Open("ISOXML", folder).Nodes));
             }
         }
 

@@ -395,6 +395,7 @@ namespace AGInterfaces.Models
                 {
                     // The TASKDATA.XML file is checked before import, which can lead to the repair
                     // path below if it is still malformed.
+                    Fix_Corrupted_XML.errorCounter = 0;
                     Fix_Corrupted_XML.IsXmlOk(Path.Combine(path, "TASKDATA.XML"));
                 }
 

@@ -14,8 +14,8 @@ namespace AGInterfaces.Models
     internal static class Fix_Corrupted_XML
     {
         /// <summary>
-        /// Static and never reset here, so it counts errors across all calls in the process and
-        /// limits the recursive retry below.
+        /// Reset by the caller before each file, so it counts the errors of that file and limits
+        /// the recursive retry below.
         /// </summary>
         internal static int errorCounter = 0;
         internal static bool hasError = false;
@@ -104,13 +104,8 @@ namespace AGInterfaces.Models
                 {
                     File.WriteAllLines(source, lines, System.Text.Encoding.Default);
 
-                    if (File.Exists(backup))
-                    {
-                        File.Delete(backup);
-                    }
-
-                    // Allows one re-check after a repair. Since errorCounter is static, later
-                    // calls in the same process no longer retry.
+                    // Allows one re-check after a repair of each file, as the caller resets
+                    // errorCounter before checking it.
                     if (errorCounter <= 1)
                     {
                         // The result of this call is ignored. Its outcome only shows up through
