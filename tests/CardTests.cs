@@ -216,8 +216,8 @@ namespace Tests
         }
 
         // One field planted in one log holding two operations of the same seed, logged in lb/ac, with
-        // a 30 ft planter; the second point of the first operation was logged off work. Rocks are
-        // flagged as points, weeds as an area.
+        // a 30 ft planter; the second point of the first operation was logged off work and the
+        // third one's rate has no unit. Rocks are flagged as points, weeds as an area.
         private static DataModel PlantingCard()
         {
             var m = new DataModel();
@@ -247,7 +247,7 @@ namespace Tests
                 var records = Enumerable.Range(first, count).Select(i =>
                 {
                     var r = new SpatialRecord { Geometry = new Point { X = -51.2 + i * 0.0001, Y = -23.5, Z = 500 + i }, Timestamp = date.AddSeconds(i) };
-                    Meter(r, rate, new NumericRepresentationValue { Value = new NumericValue { UnitOfMeasure = new UnitOfMeasure { Code = "lb1ac-1" }, Value = 100 } });
+                    Meter(r, rate, new NumericRepresentationValue { Value = new NumericValue { UnitOfMeasure = i == 2 ? null : new UnitOfMeasure { Code = "lb1ac-1" }, Value = 100 } });
                     bool on = i != 1;
                     Meter(r, status, new EnumeratedValue { Value = new EnumerationMember { Code = on ? 5003 : 5004, Value = on ? "On" : "Off" } });
                     return r;
@@ -345,9 +345,10 @@ namespace Tests
                         Assert.Equal(new[] { GeometryType.Point, GeometryType.Polygon, GeometryType.Point }, sets.Select(s => s.GeometryType).ToArray());
                         Assert.Equal(new[] { "Cliente|Fazenda|Talhao|00|FLG|Rocks", "Cliente|Fazenda|Talhao|00|FLG|Rocks" }, sets[0].Features.Select(f => Att(f, "AGKID")));
                         Assert.Equal("Cliente|Fazenda|Talhao|00|BIN|@Adapt_obj_Weeds", Att(sets[1].Features[0], "AGKID"));
-                        // Both operations of the log, without the point logged off work; seed rates in kg/ha.
+                        // Both operations of the log, without the point logged off work and the one
+                        // whose rate has no unit; seed rates in kg/ha.
                         var points = sets[2].Features;
-                        Assert.Equal(new[] { 500.0, 502, 503, 510, 511 }, points.Select(p => ((Teltano.GeoAPI.Point)p).point.Z.Value));
+                        Assert.Equal(new[] { 500.0, 503, 510, 511 }, points.Select(p => ((Teltano.GeoAPI.Point)p).point.Z.Value));
                         Assert.All(points, p => Assert.Contains(p.Attributes, a => a.Name.StartsWith("vr") && a.Value is double d && Math.Abs(d - 112.085) < 0.001));
                         Assert.All(points, p => Assert.Equal(9.144, Num(p, "vrWidth"), 6));
                         Assert.All(points, p => Assert.Equal("Soja", Att(p, "PRODUCT")));

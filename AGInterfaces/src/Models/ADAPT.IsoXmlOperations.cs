@@ -231,7 +231,10 @@ namespace AGInterfaces.Models
                     var previousPoint = new Teltano.FieldData.Point(0, 0);
                     var previousDate = new DateTime();
 
+                    // A record that fails is counted as invalid, and the rest of the LOP is still
+                    // read.
                     foreach (var record in lopData.GetSpatialRecords())
+                    try
                     {
                         // distTotal is reset to 0 for every record, so the later "distTotal == 0"
                         // test is always true and the distance and speed attributes are added for
@@ -671,6 +674,10 @@ namespace AGInterfaces.Models
                             };
                             lock (valoresPontos) valoresPontos.Add(point);
                         }
+                    }
+                    catch (Exception)
+                    {
+                        _qtPtsInvalidos++;
                     }
 
                 }

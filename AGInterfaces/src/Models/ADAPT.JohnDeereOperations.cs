@@ -259,7 +259,10 @@ namespace AGInterfaces.Models
 
                 try
                 {
+                    // A record that fails is counted as invalid, and the rest of the task is still
+                    // read.
                     foreach (SpatialRecord pdata in task.GetSpatialRecords())
+                    try
                     {
                         ++idx;
                         //pula os dados de acordo com o percentual definido
@@ -614,6 +617,10 @@ namespace AGInterfaces.Models
                                 valoresTask.Add(pto);
                             }
                         }
+                    }
+                    catch (Exception)
+                    {
+                        _qtPtsInvalidos++;
                     }
                 }
                 catch (Exception)
