@@ -151,6 +151,14 @@ namespace Tests
                 w.Click("btnConvert");
                 Assert.True(File.Exists(Path.Combine(@"C:\Teltano\AgroCAD", "Data", "in_WorkReg.shp")));
                 Assert.Contains("@Adapt_lbStatus_Convertidos", w.Messages);
+
+                // A shapefile that can't be written is not reported as converted.
+                File.Delete(Path.Combine(@"C:\Teltano\AgroCAD", "Data", "in_WorkReg.shp"));
+                Directory.CreateDirectory(Path.Combine(@"C:\Teltano\AgroCAD", "Data", "in_WorkReg.shp"));
+                w.Messages.Clear();
+                tree.Nodes[0].Nodes[0].Checked = true;
+                w.Click("btnConvert");
+                Assert.Empty(w.Messages);
             }
         }
 

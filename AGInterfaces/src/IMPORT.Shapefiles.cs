@@ -84,17 +84,17 @@ namespace AGInterfaces
                 if (!Directory.Exists(folder)) Directory.CreateDirectory(folder);
 
                 // The output is always written with EPSG 4326.
-                Writer.SaveAsSHP(fs, filePath, 4326);
+                bool gravou = Writer.SaveAsSHP(fs, filePath, 4326);
 
-                // The success flag is set on the first write that works. A write that throws
-                // leaves it as it was.
+                // The success flag is set on the first write that works. A write that fails or
+                // throws leaves it as it was, and one that throws is reported.
                 if (!_convertSucess)
-                    _convertSucess = true;
+                    _convertSucess = gravou;
 
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                MessageBox.Show(ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
