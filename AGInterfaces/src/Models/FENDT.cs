@@ -21,8 +21,8 @@ namespace AGInterfaces.Models
 
             var outFeatureset = new List<Featureset>();
 
-            // Any error while unpacking or reading is swallowed, so the caller gets the shapefiles
-            // read so far, possibly none.
+            // Any error while unpacking or reading gives an empty list, which the caller marks as a
+            // failed file, rather than the shapefiles read so far.
             try
             {
                 var filesFileset = IO.BrowseFiles(ZIP.Unzip(zipFile, true, "Fendt"), false, "*.shp");
@@ -37,7 +37,7 @@ namespace AGInterfaces.Models
                     }
                 }
             }
-            catch { }
+            catch { outFeatureset.Clear(); }
 
             return outFeatureset;
         }
