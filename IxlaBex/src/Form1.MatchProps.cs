@@ -216,13 +216,16 @@ namespace IxlaBex {
 								int pos1 = 0;
 
 								List<int> m135 = new List<int> { 0, 2, 4, 1, 3 };
+								List<int> vistos = new List<int>();
 
 								for (int y = x; y < selection.Count; y += jump) {
 									flag = !flag;
 
 									// PAT 1 alternates between the two ends of the selection,
 									// moving inward by STEP on each side. For example, STEP 2 over
-									// 10 lines gives 0,9,2,7,4,5.
+									// 10 lines gives 0,9,2,7,4,5,6,3,8,1. When the two sides cross
+									// onto the same lines the pass ends at the first one already
+									// taken, so STEP 2 over 5 lines gives 0,4,2.
 									if (PAT == 1) {
 										if (flag) {
 											pos = p0;
@@ -231,6 +234,8 @@ namespace IxlaBex {
 											pos = p1;
 											p1 -= STEP;
 										}
+										if (vistos.Contains(pos)) break;
+										vistos.Add(pos);
 									} else {
 										// In SNA mode, on every other step y is decremented so the
 										// loop does not advance. pos then jumps STEP ahead,
@@ -331,6 +336,8 @@ namespace IxlaBex {
 
 								NetTopologySuite.Geometries.Coordinate Ptemp = new NetTopologySuite.Geometries.Coordinate(P.x, P.y);
 								foreach (List<List<NetTopologySuite.Geometries.Coordinate>> Figure in pLines) {
+									// A pass without open polylines has nothing to join.
+									if (Figure.Count == 0) continue;
 									newFigure2 = Figure;
 									newFigure = Figure;
 
