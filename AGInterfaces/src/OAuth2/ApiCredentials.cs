@@ -252,10 +252,10 @@ namespace AGInterfaces.OAuth2
         }
 
         /// <summary>
-        /// Because it is async void, callers cannot await it, and exceptions rethrown here do not
-        /// reach the caller's try block.
+        /// A caller awaits it, so a request starts only after sign-in or refresh, and errors
+        /// rethrown here reach the caller.
         /// </summary>
-        public static async void CheckToken()
+        public static async Task CheckToken()
         {
             try
             {
