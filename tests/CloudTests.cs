@@ -70,7 +70,7 @@ namespace Tests
         public void Tas_ConnectListsTheOrganisationsAndTheFirstOnesActiveClients()
         {
             TreeView tree = _w.Open("TRIMBLE_AG");
-            Assert.Equal(new[] { "Boa Vista Agro", "Sul Sementes" }, _w.Get<ComboBox>("cbxOrgs").Items.Cast<string>());
+            Assert.Equal(new[] { "Boa Vista Agro", "Sul Sementes", "Lima Agro" }, _w.Get<ComboBox>("cbxOrgs").Items.Cast<string>());
             Assert.Equal("Joao Silva[Fazenda Boa Vista[Talhao 01;Talhao 02]]", Tree(tree.Nodes));
             Assert.NotNull(ApiCredentials.Credencial_Ler());
         }
@@ -81,6 +81,11 @@ namespace Tests
             TreeView tree = _w.Open("TRIMBLE_AG");
             _w.Get<ComboBox>("cbxOrgs").SelectedIndex = 1;
             Assert.Equal("Maria Souza[Sitio Sul[Gleba A]]", Tree(tree.Nodes));
+
+            // An organisation whose farms have no fields lists nothing.
+            _w.Get<ComboBox>("cbxOrgs").SelectedIndex = 2;
+            Assert.Empty(tree.Nodes);
+            Assert.Empty(_w.Messages);
         }
 
         [Fact]

@@ -84,7 +84,9 @@ namespace AGInterfaces
                 tree.ExpandAll();
                 LimpaNodesVazios(tree);
                 AddTempNode();
-                tree.Nodes[0].EnsureVisible();
+                // Pruning can leave no node when no farm has a field.
+                if (tree.Nodes.Count > 0)
+                    tree.Nodes[0].EnsureVisible();
             }
         }
     }

@@ -243,7 +243,9 @@ namespace AGInterfaces
                 // so each field can be loaded lazily when it is expanded.
                 LimpaNodesVazios(tree);
                 AddTempNode();
-                tree.Nodes[0].EnsureVisible();
+                // Pruning can leave no node when no farm has a field.
+                if (tree.Nodes.Count > 0)
+                    tree.Nodes[0].EnsureVisible();
             }
         }
 
