@@ -252,8 +252,8 @@ namespace AGInterfaces.OAuth2
         }
 
         /// <summary>
-        /// A caller awaits it, so a request starts only after sign-in or refresh, and errors
-        /// rethrown here reach the caller.
+        /// A caller can await it, so that a request starts only after sign-in or refresh, and
+        /// errors rethrown here reach the caller.
         /// </summary>
         public static async Task CheckToken()
         {
